@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public class Transition {
+    public Transform transformTo;
+    public float velocity;
+    public float animateInDelay;
+}

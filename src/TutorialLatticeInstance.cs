@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class TutorialLatticeInstance : LatticeInstance {
+	
+	private LatticeInstance realLatticeInstance;
+	
+	private void Start() {
+		
+	}
+	
+}
