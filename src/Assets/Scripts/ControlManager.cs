@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Strata;
 
 public class ControlManager : MonoBehaviour {
 	

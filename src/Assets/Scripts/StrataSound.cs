@@ -1,5 +1,4 @@
 using UnityEngine;
-using Strata;
 
 public class StrataSound : MonoBehaviour {
 	

@@ -253,7 +253,7 @@ public class NextLevelUI : MonoBehaviour
 
     foreach (LineController line in screen.activeColorStrips)
     {
-      while (line.currentLineAction != LineController.LineAction.Inactive)
+      while (line.currentLineAction != LineController.LineAction.None)
         yield return null;
     }
 
