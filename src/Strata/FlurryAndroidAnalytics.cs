@@ -36,7 +36,7 @@ public class FlurryAndroidAnalytics : AnalyticsBase
         foreach(DictionaryEntry entry in arguments)
         {
             eventNames.Add(entry.Key as string);
-            eventValues.Add(entry.Value as string);
+            eventValues.Add(entry.Value.ToString());
         }
 
         object[] args = new object[3];

@@ -23,10 +23,12 @@ public class NextLevelUI : MonoBehaviour
 
   private void OnEnable()
   {
+    TouchRecorder.OnTouchEnd += OnTouchEnd;
   }
 
   private void OnDisable()
   {
+    TouchRecorder.OnTouchEnd -= OnTouchEnd;
   }
 
   private void OnDestroy()

@@ -116,6 +116,8 @@ public class AchievementManager : MonoBehaviour {
 	}
 	
 	static void QueueAchievement(string identifier, float percent) {
+		queuedAchievements.Add(new AchievementReport(identifier, percent));
+		WriteAchievementQueue();
 	}
 	
 	static void WriteAchievementQueue()
