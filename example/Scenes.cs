@@ -13,13 +13,27 @@ namespace StrataHost
 			public bool hintsPurchasable = true;
 		}
 
-		/// <summary>Clears the objects, time and input of a previous scene, and the game's statics.</summary>
+		/// <summary>
+		/// Clears the objects, time and input of a previous scene, the game's statics and the plug-ins' session
+		/// (as a new launch of the game would); PlayerPrefs and what the plug-ins keep on file stay.
+		/// </summary>
 		public static void Unload()
 		{
 			PlayerLoop.Reset();
 			Application.isEditor = false;
 			foreach (System.Type type in typeof(NavigationManager).Assembly.GetTypes())
-				if (!type.IsGenericTypeDefinition && type.TypeInitializer != null) type.TypeInitializer.Invoke(null, null);
+				Reinitialize(type);
+			foreach (System.Type type in typeof(PlayGameServices).Assembly.GetTypes())
+				if (type.Namespace == null) Reinitialize(type);
+		}
+
+		// Static fields back to their defaults, then the static initializers run again.
+		static void Reinitialize(System.Type type)
+		{
+			if (type.IsGenericTypeDefinition) return;
+			foreach (System.Reflection.FieldInfo f in type.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+				if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, null);
+			if (type.TypeInitializer != null) type.TypeInitializer.Invoke(null, null);
 		}
 
 		/// <summary>The game scene; the title screen comes up on its first frame.</summary>

@@ -10,18 +10,17 @@ namespace StrataHost
 	public static class View
 	{
 		static ScreenInstance s_Shown;
-		static Vector3 s_Camera;
+		static string s_Controls;
 
 		public static void Report()
 		{
 			NavigationManager nav = NavigationManager.Instance;
 			ScreenInstance screen = nav != null ? nav.CurrentScreen() : null;
 			Camera camera = Camera.main;
-			if (camera == null || (screen == s_Shown && camera.transform.position == s_Camera) || camera.GetComponent<CameraMover>().isMoving) return;
-			s_Shown = screen;
-			s_Camera = camera.transform.position;
-			if (screen != null)
+			if (camera == null || camera.GetComponent<CameraMover>().isMoving) return;
+			if (screen != s_Shown && screen != null)
 			{
+				s_Shown = screen;
 				string where = NavigationManager.CurrentSet == null ? string.Empty : " " + NavigationManager.CurrentSet.setName + " (set " + (NavigationManager.currentSetIndex + 1) + ")";
 				if (screen.screenType == NavigationManager.ScreenType.Wave || screen.screenType == NavigationManager.ScreenType.Lattice || screen.screenType == NavigationManager.ScreenType.Tutorial)
 					where += ", wave " + (NavigationManager.currentWaveIndex + 1);
@@ -39,7 +38,9 @@ namespace StrataHost
 				if (p.x < 0 || p.y < 0 || p.x > Screen.width || p.y > Screen.height || box.bounds.size.x > 8) continue;
 				controls.Add(string.Format("{0} {1:0} {2:0}", Name(c), p.x, p.y));
 			}
-			Debug.Log("[controls] " + string.Join(" | ", controls));
+			string shown = string.Join(" | ", controls);
+			if (shown != s_Controls) Debug.Log("[controls] " + shown);
+			s_Controls = shown;
 		}
 
 		static string Name(Control c)
