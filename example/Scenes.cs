@@ -13,6 +13,8 @@ namespace StrataHost
 			public bool hintsPurchasable = true;
 		}
 
+		static System.Collections.Generic.Dictionary<System.Reflection.FieldInfo, object> s_Statics;
+
 		/// <summary>
 		/// Clears the objects, time and input of a previous scene, the game's statics and the plug-ins' session
 		/// (as a new launch of the game would); PlayerPrefs and what the plug-ins keep on file stay.
@@ -21,19 +23,28 @@ namespace StrataHost
 		{
 			PlayerLoop.Reset();
 			Application.isEditor = false;
-			foreach (System.Type type in typeof(NavigationManager).Assembly.GetTypes())
-				Reinitialize(type);
-			foreach (System.Type type in typeof(PlayGameServices).Assembly.GetTypes())
-				if (type.Namespace == null) Reinitialize(type);
+			if (s_Statics == null)
+			{
+				// The statics' first values, taken before any scene runs: each unload puts them back.
+				s_Statics = new System.Collections.Generic.Dictionary<System.Reflection.FieldInfo, object>();
+				foreach (System.Type type in typeof(NavigationManager).Assembly.GetTypes())
+					Remember(type);
+				foreach (System.Type type in typeof(PlayGameServices).Assembly.GetTypes())
+					if (type.Namespace == null) Remember(type);
+			}
+			foreach (System.Collections.Generic.KeyValuePair<System.Reflection.FieldInfo, object> first in s_Statics)
+			{
+				if (first.Value is System.Collections.IEnumerable && !(first.Value is string) && !(first.Value is System.Array))
+					first.Value.GetType().GetMethod("Clear").Invoke(first.Value, null);
+				if (!first.Key.IsInitOnly) first.Key.SetValue(null, first.Value);
+			}
 		}
 
-		// Static fields back to their defaults, then the static initializers run again.
-		static void Reinitialize(System.Type type)
+		static void Remember(System.Type type)
 		{
 			if (type.IsGenericTypeDefinition) return;
 			foreach (System.Reflection.FieldInfo f in type.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
-				if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, null);
-			if (type.TypeInitializer != null) type.TypeInitializer.Invoke(null, null);
+				if (!f.IsLiteral) s_Statics[f] = f.GetValue(null);
 		}
 
 		/// <summary>The game scene; the title screen comes up on its first frame.</summary>

@@ -28,6 +28,7 @@ public class UpsellSetInstance : ScreenInstance {
 	public override void Initialize () {
 		
 		base.Initialize();
+		screenType = NavigationManager.ScreenType.UpsellSet;
 		nextSetLine.InitializeForAutoLine(NavigationManager.CurrentSet.colorScheme.colors[0]);
 		nextSetLine2.InitializeForAutoLine(NavigationManager.NextSet.colorScheme.colors[1]);
 		nextSetLine3.InitializeForAutoLine(NavigationManager.NextSet.colorScheme.colors[0]);

@@ -23,6 +23,7 @@ public abstract class Play : IDisposable
 	protected Play()
 	{
 		Console.SetOut(output);
+		Scenes.Unload();
 		PlayerPrefs.FilePath = Path.Combine(folder, "PlayerPrefs.json");
 		AndroidJavaClass.calls.Clear();
 		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;

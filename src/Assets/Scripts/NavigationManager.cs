@@ -211,7 +211,6 @@ public class NavigationManager : ScreenInstance {
 		}
 		switch(screens[screens.Count - 1].screenType) {
 		case ScreenType.Set:
-		case ScreenType.UpsellSet:
 			NavigationManager.GotoPreviousSet();
 			break;
 		case ScreenType.Wave:

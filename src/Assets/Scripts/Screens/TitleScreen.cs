@@ -36,7 +36,7 @@ public class TitleScreen : ScreenInstance
 		
 		TouchRecorder.OnTouchEnd += OnTouchEnd;
 		
-		if( NavigationManager.LastSetViewed != 0 )
+		if( NavigationManager.LastSetViewed > 0 )
 		{
     		NavCrawler.CrawlToSet(NavigationManager.LastSetViewed);
     	}
