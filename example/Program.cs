@@ -11,7 +11,7 @@ namespace StrataHost
 	public static class Program
 	{
 		public const string Usage = "Input lines: down X Y | move X Y | up X Y (mouse button 0, screen pixels 1024x768, origin bottom-left), "
-			+ "key NAME (a KeyCode: Escape, Alpha1...), button NAME (Click, Left Bumper, Right Bumper), axis X Y, wait SECONDS";
+			+ "key NAME (a KeyCode: Escape, Alpha1...), button NAME (Click, Left Bumper, Right Bumper), axis X Y, wait SECONDS, pause, resume";
 
 		public static int Main(string[] args)
 		{
@@ -59,6 +59,10 @@ namespace StrataHost
 					if (words.Length != 3 || !Number(words[1], out a) || !Number(words[2], out b)) return false;
 					Input.SetAxis("x", a);
 					Input.SetAxis("y", b);
+					break;
+				case "pause":
+				case "resume":
+					PlayerLoop.SendApplicationPause(words[0] == "pause");
 					break;
 				case "wait":
 					if (words.Length != 2 || !Number(words[1], out a)) return false;
