@@ -1,5 +1,5 @@
 // Stand-in for Unity's audio: clips are blank placeholders with a length; a source's time advances with the
-// frames once it plays, and it stops at the end of its clip. Nothing is heard.
+// frames once it plays, and it stops at the end of its clip. Nothing is heard: each clip played is printed.
 namespace UnityEngine
 {
 	public class AudioClip : Object
@@ -27,6 +27,7 @@ namespace UnityEngine
 		{
 			m_StartTime = Time.time + delay;
 			time = 0f;
+			System.Console.WriteLine("AudioSource: " + (clip != null ? clip.name : "no clip") + " at volume " + volume + (delay > 0 ? " in " + delay + " s" : string.Empty));
 			Audio.s_Sources.Add(this);
 		}
 
