@@ -50,8 +50,8 @@ namespace StrataHost
 			return box;
 		}
 
-		/// <summary>A Button that sends function to controller when tapped.</summary>
-		public static Button Button(string name, Transform parent, float x, float y, float z, float w, float h, GameObject controller, string function)
+		/// <summary>A Button that sends function to controller when tapped (or clicked on with the gamepad, if targeted).</summary>
+		public static Button Button(string name, Transform parent, float x, float y, float z, float w, float h, GameObject controller, string function, bool targeted = true)
 		{
 			GameObject go = Obj(name, parent, x, y, z);
 			go.layer = ControlsLayer;
@@ -62,6 +62,7 @@ namespace StrataHost
 			Box(go, w, h, 0.2f);
 			button.controller = controller;
 			button.function = function;
+			if (targeted) Target(button);
 			return button;
 		}
 
@@ -135,6 +136,13 @@ namespace StrataHost
 			Box(go, 1f, 1f, 0.2f);
 			if (control is LineSwipeButton) ((LineSwipeButton)(object)control).lineController = lc;
 			else ((UndoSwipeButton)(object)control).lineController = lc;
+			return Target(control);
+		}
+
+		/// <summary>What the gamepad's cursor can pick: the control it triggers.</summary>
+		public static T Target<T>(T control) where T : Control
+		{
+			Add<ControllerTarget>(control.gameObject).linkedControl = control;
 			return control;
 		}
 

@@ -64,7 +64,7 @@ namespace StrataHost
 		{
 			GameObject go = Obj(name, parent);
 			Mesh("Panel", go.transform, 0, 0, 0.05f, 6, new Color(0.1f, 0.1f, 0.1f));
-			Button("Blocker", go.transform, 0, 0, 0.1f, 14, 10, go, "Block");
+			Button("Blocker", go.transform, 0, 0, 0.1f, 14, 10, go, "Block", false);
 			return go;
 		}
 
@@ -120,7 +120,8 @@ namespace StrataHost
 		{
 			GameObject go = Obj("Select Color Button", root);
 			go.layer = ControlsLayer;
-			SelectColorButton button = Add<SelectColorButton>(go);
+			Add<MeshRenderer>(go);
+			SelectColorButton button = Target(Add<SelectColorButton>(go));
 			GameObject mesh = Obj("Picker", go.transform);
 			Add<MeshFilter>(mesh);
 			Add<MeshRenderer>(mesh);
@@ -136,7 +137,7 @@ namespace StrataHost
 			GameObject go = Obj("Color Square Button", root);
 			go.layer = ControlsLayer;
 			Add<MeshRenderer>(go);
-			ColorSquareButton button = Add<ColorSquareButton>(go);
+			ColorSquareButton button = Target(Add<ColorSquareButton>(go));
 			Box(go, 1.2f, 1.2f, 0.2f);
 			button.myColorSquare = Square("Color Square", go.transform, 0, 0, 0.1f);
 			return button;
@@ -364,7 +365,7 @@ namespace StrataHost
 			GameObject preview = Obj("Wave Color Preview", go.transform);
 			wave.waveColorPreviewUI = Add<WaveColorPreview>(preview);
 			wave.waveColorPreviewUI.previewSquarePrefab = Mesh("Preview Square", root, 0, 0, 0, 0.5f, Color.white);
-			wave.inputBlocker = Button("Input Blocker", go.transform, 0, 0, -0.3f, 14, 10, go, "Block");
+			wave.inputBlocker = Button("Input Blocker", go.transform, 0, 0, -0.3f, 14, 10, go, "Block", false);
 			wave.inputBlocker.isActive = false;
 			wave.sellSetDialog = sellSetDialog;
 			wave.fullVersionDialog = fullVersionDialog;

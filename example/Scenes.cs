@@ -77,7 +77,8 @@ namespace StrataHost
 
 			GameObject quit = Obj("Quit Button", scene);
 			Add<Quit>(quit).quitDialog = prefabs.quitDialog;
-			Button button = Button("Button", quit.transform, 0, 0, 0, 0.8f, 0.8f, quit, "OpenQuitDialog");
+			// Kept at the camera, where the gamepad's cursor would always find it first: no target.
+			Button button = Button("Button", quit.transform, 0, 0, 0, 0.8f, 0.8f, quit, "OpenQuitDialog", false);
 			Box(button.gameObject, 0.8f, 0.8f, 0.1f);
 
 			NavigationManager nav = Add<NavigationManager>(Obj("NavigationManager", scene));
