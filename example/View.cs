@@ -14,7 +14,7 @@ namespace StrataHost
 
 		public static void Report()
 		{
-			NavigationManager nav = NavigationManager.Instance;
+			NavigationManager nav = Object.FindObjectOfType(typeof(NavigationManager)) as NavigationManager;
 			ScreenInstance screen = nav != null ? nav.CurrentScreen() : null;
 			Camera camera = Camera.main;
 			if (camera == null || camera.GetComponent<CameraMover>().isMoving) return;

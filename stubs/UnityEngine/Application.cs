@@ -27,16 +27,29 @@ namespace UnityEngine
 			PlayerLoop.quitRequested = true;
 		}
 
-		public static void OpenURL(string url) { Console.WriteLine("Application.OpenURL: " + url); }
+		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
 	}
 
+	/// <summary>The console: each message printed once, a run of the same message collapsed into a count.</summary>
 	public static class Debug
 	{
-		public static void Log(object message) { Console.WriteLine(message); }
-		public static void Log(object message, Object context) { Console.WriteLine(message); }
-		public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
-		public static void LogError(object message) { Console.WriteLine("Error: " + message); }
-		public static void LogError(object message, Object context) { Console.WriteLine("Error: " + message); }
+		static string s_Last;
+		static int s_Repeats;
+
+		static void Print(string message)
+		{
+			if (message == s_Last) { s_Repeats++; return; }
+			if (s_Repeats > 0) Console.WriteLine("(the message above repeated " + s_Repeats + " more times)");
+			s_Last = message;
+			s_Repeats = 0;
+			Console.WriteLine(message);
+		}
+
+		public static void Log(object message) { Print(message + string.Empty); }
+		public static void Log(object message, Object context) { Print(message + string.Empty); }
+		public static void LogWarning(object message) { Print("Warning: " + message); }
+		public static void LogError(object message) { Print("Error: " + message); }
+		public static void LogError(object message, Object context) { Print("Error: " + message); }
 	}
 
 	public static class Resources
@@ -110,7 +123,7 @@ namespace UnityEngine
 			List<string> shown = new List<string>();
 			foreach (object a in args ?? new object[0])
 				shown.Add(a is string[] ? "[" + string.Join(", ", (string[])a) + "]" : a == null ? "null" : a.ToString());
-			Console.WriteLine("AndroidJavaClass " + m_ClassName + "." + methodName + "(" + string.Join(", ", shown) + ")");
+			Debug.Log("AndroidJavaClass " + m_ClassName + "." + methodName + "(" + string.Join(", ", shown) + ")");
 		}
 
 		public void Dispose() { }

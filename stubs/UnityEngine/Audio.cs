@@ -27,7 +27,7 @@ namespace UnityEngine
 		{
 			m_StartTime = Time.time + delay;
 			time = 0f;
-			System.Console.WriteLine("AudioSource: " + (clip != null ? clip.name : "no clip") + " at volume " + volume + (delay > 0 ? " in " + delay + " s" : string.Empty));
+			Debug.Log("AudioSource: " + (clip != null ? clip.name : "no clip") + " at volume " + volume + (delay > 0 ? " in " + delay + " s" : string.Empty));
 			Audio.s_Sources.Add(this);
 		}
 
