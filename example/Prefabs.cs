@@ -68,6 +68,17 @@ namespace StrataHost
 			return go;
 		}
 
+		// A dialog's yes (left) or no (right) button, and the label over it.
+		static Button Choice(GameObject dialog, bool yes, string function)
+		{
+			return Button(yes ? "Yes" : "No", dialog.transform, yes ? -1.2f : 1.2f, -1, -0.1f, 1.6f, 0.8f, dialog, function);
+		}
+
+		static EffectsMesh ChoiceLabel(GameObject dialog, bool yes, string text)
+		{
+			return Text(yes ? "Yes Label" : "No Label", dialog.transform, yes ? -1.2f : 1.2f, -1, -0.15f, text);
+		}
+
 		TutorialWarning TutorialWarningDialog()
 		{
 			GameObject go = Dialog("Tutorial Warning", root);
@@ -148,8 +159,8 @@ namespace StrataHost
 			GameObject go = Dialog("Quit Dialog", root);
 			QuitDialog dialog = Add<QuitDialog>(go);
 			Text("Text", go.transform, 0, 1, -0.1f, "Quit Strata?");
-			dialog.yesButton = Button("Yes", go.transform, -1.2f, -1, -0.1f, 1.6f, 0.8f, go, "OnPressedYes");
-			dialog.noButton = Button("No", go.transform, 1.2f, -1, -0.1f, 1.6f, 0.8f, go, "OnPressedNo");
+			dialog.yesButton = Choice(go, true, "OnPressedYes");
+			dialog.noButton = Choice(go, false, "OnPressedNo");
 			return dialog;
 		}
 
@@ -168,10 +179,10 @@ namespace StrataHost
 			GameObject go = Dialog("Sell Set Dialog", root);
 			SellSetDialog dialog = Add<SellSetDialog>(go);
 			dialog.text = Text("Text", go.transform, 0, 1, -0.1f, string.Empty).GetComponent<TextMesh>();
-			dialog.yesButton = Button("Yes", go.transform, -1.2f, -1, -0.1f, 1.6f, 0.8f, go, "OnPressedYes");
-			dialog.noButton = Button("No", go.transform, 1.2f, -1, -0.1f, 1.6f, 0.8f, go, "OnPressedNo");
-			dialog.yesLabel = Text("Yes Label", go.transform, -1.2f, -1, -0.15f, "Buy");
-			dialog.noLabel = Text("No Label", go.transform, 1.2f, -1, -0.15f, "Not Now");
+			dialog.yesButton = Choice(go, true, "OnPressedYes");
+			dialog.noButton = Choice(go, false, "OnPressedNo");
+			dialog.yesLabel = ChoiceLabel(go, true, "Buy");
+			dialog.noLabel = ChoiceLabel(go, false, "Not Now");
 			dialog.restoreLabel = Text("Restore Label", go.transform, 0, -2, -0.15f, "Restore Purchases");
 			return go;
 		}
@@ -181,10 +192,10 @@ namespace StrataHost
 			GameObject go = Dialog(name, root);
 			FullVersionDialog dialog = Add<FullVersionDialog>(go);
 			dialog.text = Text("Text", go.transform, 0, 1, -0.1f, "Get the full version to play every set.").GetComponent<TextMesh>();
-			dialog.yesButton = Button("Yes", go.transform, -1.2f, -1, -0.1f, 1.6f, 0.8f, go, yes);
-			dialog.noButton = Button("No", go.transform, 1.2f, -1, -0.1f, 1.6f, 0.8f, go, no);
-			dialog.yesLabel = Text("Yes Label", go.transform, -1.2f, -1, -0.15f, "Get It");
-			dialog.noLabel = Text("No Label", go.transform, 1.2f, -1, -0.15f, "Not Now");
+			dialog.yesButton = Choice(go, true, yes);
+			dialog.noButton = Choice(go, false, no);
+			dialog.yesLabel = ChoiceLabel(go, true, "Get It");
+			dialog.noLabel = ChoiceLabel(go, false, "Not Now");
 			return dialog;
 		}
 

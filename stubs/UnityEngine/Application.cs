@@ -7,9 +7,8 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11 }
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-	public enum SystemLanguage { English = 10 }
+	public enum RuntimePlatform { IPhonePlayer = 8, Android = 11 }
+	public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
 	public static class Application
 	{
@@ -17,7 +16,6 @@ namespace UnityEngine
 		/// <summary>Set by the host for the level-editor scene.</summary>
 		public static bool isEditor { get; set; }
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 
 		/// <summary>Ends the game: PlayerPrefs are saved and the host stops.</summary>
 		public static void Quit()
@@ -46,7 +44,6 @@ namespace UnityEngine
 		}
 
 		public static void Log(object message) { Print(message + string.Empty); }
-		public static void Log(object message, Object context) { Print(message + string.Empty); }
 		public static void LogWarning(object message) { Print("Warning: " + message); }
 		public static void LogError(object message) { Print("Error: " + message); }
 		public static void LogError(object message, Object context) { Print("Error: " + message); }

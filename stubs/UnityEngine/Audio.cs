@@ -19,10 +19,6 @@ namespace UnityEngine
 		public float time;
 		float m_StartTime = float.MaxValue;
 
-		public bool isPlaying { get { return clip != null && Time.time >= m_StartTime && time < clip.length; } }
-
-		public void Play() { PlayDelayed(0f); }
-
 		public void PlayDelayed(float delay)
 		{
 			m_StartTime = Time.time + delay;

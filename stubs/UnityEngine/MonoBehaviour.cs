@@ -83,12 +83,6 @@ namespace UnityEngine
 			foreach (Coroutine c in Scene.s_Coroutines)
 				if (c.m_Owner == this && c.m_Name == methodName) c.m_Done = true;
 		}
-
-		public void StopAllCoroutines()
-		{
-			foreach (Coroutine c in Scene.s_Coroutines)
-				if (c.m_Owner == this) c.m_Done = true;
-		}
 	}
 
 	public class ScriptableObject : Object

@@ -39,15 +39,6 @@ namespace UnityEngine
 			return Cloner.CloneAsset(original);
 		}
 
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			Object clone = Instantiate(original);
-			Transform t = clone is GameObject ? ((GameObject)clone).transform : ((Component)clone).transform;
-			t.position = position;
-			t.rotation = rotation;
-			return clone;
-		}
-
 		/// <summary>Destroys the object at the end of this frame, or t seconds later.</summary>
 		public static void Destroy(Object obj, float t = 0f)
 		{

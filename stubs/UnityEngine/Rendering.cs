@@ -54,8 +54,6 @@ namespace UnityEngine
 			set { m_Material = value; m_Owned = false; }
 		}
 
-		public Material sharedMaterial { get { return m_Material; } set { m_Material = value; m_Owned = false; } }
-
 		/// <summary>The world box of the (unit) mesh under the transform.</summary>
 		public Bounds bounds
 		{
@@ -113,7 +111,6 @@ namespace UnityEngine
 	/// <summary>An orthographic camera looking along its forward axis.</summary>
 	public class Camera : Behaviour
 	{
-		public bool orthographic = true;
 		public float orthographicSize = 5f;
 		public float nearClipPlane = 0.3f;
 		public float farClipPlane = 1000f;
