@@ -90,6 +90,13 @@ public class HintTest : Play
 		Assert.Empty(lattice.allColorStrips.FindAll(s => s.IsShowingHintColor()));
 		Assert.True(colors.createLineButton.IsActive);
 
+		// Paid (a test's own call), the hint pack is added; the swipe that bought it spends none.
+		GoogleIAB.AnswerPaid(true);
+		Tap(colors.createLineButton);
+		Wait(3);
+		Assert.Equal(10, HintsUI.HintsRemaining);
+		Assert.Equal(1, PlayerPrefs.GetInt("Spent Real World Money"));
+
 		// The return arrow goes back to the lattice.
 		Button back = lattice.instantiatedNavButtons.buttons[3].GetComponent<Button>();
 		Assert.True(back.IsActive);
