@@ -29,13 +29,8 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original)
 		{
-			if (original is GameObject) return Cloner.CloneTree((GameObject)original);
-			if (original is Component)
-			{
-				Component c = (Component)original;
-				GameObject root = Cloner.CloneTree(c.gameObject, c);
-				return Cloner.lastMappedComponent;
-			}
+			if (original is GameObject) return Cloner.CloneTree((GameObject)original, original);
+			if (original is Component) return Cloner.CloneTree(((Component)original).gameObject, original);
 			return Cloner.CloneAsset(original);
 		}
 
@@ -81,9 +76,8 @@ namespace UnityEngine
 	/// <summary>Deep copy of GameObject trees and assets, as Unity's serializer does for Instantiate.</summary>
 	static class Cloner
 	{
-		internal static Component lastMappedComponent;
-
-		internal static GameObject CloneTree(GameObject original, Component wanted = null)
+		/// <summary>Clones the tree of original and returns the clone of wanted (the GameObject or one of its components).</summary>
+		internal static Object CloneTree(GameObject original, Object wanted)
 		{
 			Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			List<KeyValuePair<Component, Component>> pairs = new List<KeyValuePair<Component, Component>>();
@@ -95,10 +89,9 @@ namespace UnityEngine
 			clone.name = original.name + "(Clone)";
 			clone.transform.localPosition = original.transform.position;
 			clone.transform.localRotation = original.transform.rotation;
-			lastMappedComponent = wanted != null ? (Component)map[wanted] : null;
 			Scene.RegisterTree(clone);
 			if (clone.activeInHierarchy) Scene.Activate(clone);
-			return clone;
+			return (Object)map[wanted];
 		}
 
 		static GameObject CopyObject(GameObject src, Transform parent, Dictionary<object, object> map, List<KeyValuePair<Component, Component>> pairs)
