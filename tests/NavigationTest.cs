@@ -36,6 +36,35 @@ public class NavigationTest : Play
 	}
 
 	[Fact]
+	public void EscapeStillWorksAfterLeavingALatticeOrPressingItOnATutorial()
+	{
+		TitleScreen title = Launch();
+		foreach (Lattice l in SetManager.Instance.sets[0].waves[0].lattices) l.status = LatticeStatus.Completed;
+		SetInstance set = OpenSet(title, 0);
+		OpenWave(set, 1);
+		OpenLattice(0);
+		Type("key Escape");
+		Wait(3);
+		Assert.IsType<WaveInstance>(Current);
+		Type("key Escape");
+		Wait(3);
+		Assert.Same(set, Current);
+
+		// On a tutorial whose script has ended, Escape stays; after "Try It" it leaves the lattice.
+		OpenWave(set, 0);
+		LatticeInstance demo = OpenLattice(0);
+		Wait(16);
+		Type("key Escape");
+		Wait(1);
+		Assert.Same(demo, Current);
+		Tap(demo.nextLevelUI);
+		Wait(3);
+		Type("key Escape");
+		Wait(3);
+		Assert.IsType<WaveInstance>(Current);
+	}
+
+	[Fact]
 	public void WaveSquaresShowEachStatusAndThePerfectSetItsCrown()
 	{
 		Set dawn = ScenesSets()[0];

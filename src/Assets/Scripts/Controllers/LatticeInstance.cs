@@ -104,6 +104,7 @@ public class LatticeInstance : ScreenInstance
 
 		if(NavigationManager.Instance != null && NavigationManager.Instance.CurrentScreen().screenType != NavigationManager.ScreenType.Lattice)
 		{
+			backCoroutineRunning = false;
 			yield break;
 		}
 
@@ -114,6 +115,7 @@ public class LatticeInstance : ScreenInstance
 		else
 		{
 			instantiatedNavButtons.Exit();
+			backCoroutineRunning = false;
 		}
 
 		yield return new WaitForSeconds(0.25f);
