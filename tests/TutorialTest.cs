@@ -50,6 +50,36 @@ public class TutorialTest : Play
 	}
 
 	[Fact]
+	public void FromAFreshStartEachTryItOpensWithItsPickersUsableAndTheFirstWaveIsWon()
+	{
+		OpenWave(OpenSet(Launch(), 0), 0);
+		OpenLattice(0);
+		// The tutorials at a plain pace, well past 64 s of game time: each old lattice is destroyed 0.25 s after
+		// the next one opens, and the new pickers come back after a wait of 0.25 s, in that order.
+		for (int i = 0; i < 3; i++)
+		{
+			LatticeInstance demo = (LatticeInstance)Current;
+			Wait(16);
+			Tap(demo.nextLevelUI);
+			Wait(3);
+			LatticeInstance play = (LatticeInstance)Current;
+			ColorScheme colors = NavigationManager.CurrentLattice.colorScheme;
+			foreach (int key in new[] { 2, 3, 4, 1 })
+			{
+				Type("key Alpha" + key);
+				Assert.Equal(colors.colors[key - 1], ConsoleController.Instance.SelectedColor);
+			}
+			Solve(play, NavigationManager.CurrentLattice);
+			Assert.True(NavigationManager.CurrentLattice.status >= LatticeStatus.Completed);
+			Tap(play.nextLevelUI);
+			Wait(4);
+		}
+		Assert.True(Time.time > 64);
+		Solve((LatticeInstance)Current, NavigationManager.CurrentLattice);
+		Assert.True(NavigationManager.CurrentWave.AllCompleted);
+	}
+
+	[Fact]
 	public void AWrongSquareWarnsAndItsDialogShowsTheFirstTwoTimesOnly()
 	{
 		LatticeInstance demo = OpenTutorial(0);

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.MonoBehaviour, ScriptableObject and coroutines: coroutines by enumerator or by
 // method name, run to their first yield at once, resumed after Update (null: next frame; WaitForSeconds:
 // after that much game time; a Coroutine: when it ends), and stopped with their object's deactivation.
+// Each yield is a delayed call due at a time (Scene.RunFrame runs them with the delayed destroys, in one queue).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -23,19 +24,20 @@ namespace UnityEngine
 		internal string m_Name;
 		internal bool m_Done;
 		internal int m_LastStep = -1;
-		internal float m_ResumeTime;
+		internal float m_Due;
+		internal int m_Sequence;
 		internal Coroutine m_WaitingFor;
 
 		/// <summary>Runs the routine to its next yield; false once it has ended.</summary>
 		internal void Step()
 		{
 			m_LastStep = Time.frameCount;
-			m_ResumeTime = 0f;
 			m_WaitingFor = null;
 			if (!m_Routine.MoveNext()) { m_Done = true; return; }
 			object y = m_Routine.Current;
-			if (y is WaitForSeconds) m_ResumeTime = Time.time + ((WaitForSeconds)y).m_Seconds;
-			else if (y is Coroutine) m_WaitingFor = (Coroutine)y;
+			m_Due = Time.time + (y is WaitForSeconds ? ((WaitForSeconds)y).m_Seconds : 0f);
+			m_Sequence = Scene.NextSequence();
+			if (y is Coroutine) m_WaitingFor = (Coroutine)y;
 		}
 
 		internal bool Ready
@@ -44,7 +46,7 @@ namespace UnityEngine
 			{
 				if (m_LastStep >= Time.frameCount) return false;
 				if (m_WaitingFor != null) return m_WaitingFor.m_Done;
-				return Time.time >= m_ResumeTime;
+				return Time.time >= m_Due;
 			}
 		}
 	}

@@ -39,6 +39,7 @@ namespace UnityEngine
 			Scene.s_Behaviours.Clear();
 			Scene.s_Coroutines.Clear();
 			Scene.s_Destroys.Clear();
+			Scene.s_DelayedDestroys.Clear();
 			Scene.s_Later.Clear();
 			Physics.s_Touching.Clear();
 			Audio.s_Sources.Clear();
@@ -63,7 +64,19 @@ namespace UnityEngine
 		internal static readonly List<GameObject> s_Objects = new List<GameObject>();
 		internal static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
 		internal static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
-		internal static readonly List<KeyValuePair<Object, float>> s_Destroys = new List<KeyValuePair<Object, float>>();
+		internal static readonly List<Object> s_Destroys = new List<Object>();
+		internal static readonly List<Delayed> s_DelayedDestroys = new List<Delayed>();
+		static int s_Sequence;
+
+		/// <summary>A delayed call (a coroutine's yield, a delayed destroy): due at a time, in the order it was scheduled.</summary>
+		internal struct Delayed
+		{
+			internal float due;
+			internal int sequence;
+			internal Action call;
+		}
+
+		internal static int NextSequence() { return ++s_Sequence; }
 		internal static readonly List<Action> s_Later = new List<Action>();
 
 		/// <summary>Runs the action at the start of the next frame: how the plug-ins' callbacks arrive.</summary>
@@ -192,7 +205,8 @@ namespace UnityEngine
 
 		internal static void ScheduleDestroy(Object obj, float delay)
 		{
-			s_Destroys.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
+			if (delay > 0f) s_DelayedDestroys.Add(new Delayed { due = Time.time + delay, sequence = NextSequence(), call = () => Messages.Guard(() => DestroyNow(obj)) });
+			else s_Destroys.Add(obj);
 		}
 
 		internal static void DestroyNow(Object obj)
@@ -275,23 +289,36 @@ namespace UnityEngine
 			Physics.Simulate();
 			RunStarts();
 			Call(new List<MonoBehaviour>(s_Behaviours), mb => mb.m_Update);
-			foreach (Coroutine c in new List<Coroutine>(s_Coroutines))
-				if (!c.m_Done && c.Ready) Messages.Guard(c.Step, () => c.m_Done = true);
+			RunDelayedCalls();
 			s_Coroutines.RemoveAll(c => c.m_Done);
 			Audio.Advance();
 			RunStarts();
 			Call(new List<MonoBehaviour>(s_Behaviours), mb => mb.m_LateUpdate);
 			Call(new List<MonoBehaviour>(s_Behaviours), mb => mb.m_OnGUI);
 
-			for (int guard = 0; guard < 100; guard++)
+			for (int guard = 0; guard < 100 && s_Destroys.Count > 0; guard++)
 			{
-				List<KeyValuePair<Object, float>> due = s_Destroys.FindAll(d => d.Value <= Time.time + 1e-4f);
-				if (due.Count == 0) break;
-				s_Destroys.RemoveAll(d => d.Value <= Time.time + 1e-4f);
-				foreach (KeyValuePair<Object, float> d in due) Messages.Guard(() => DestroyNow(d.Key));
+				List<Object> due = new List<Object>(s_Destroys);
+				s_Destroys.Clear();
+				foreach (Object d in due) Messages.Guard(() => DestroyNow(d));
 			}
 			s_Behaviours.RemoveAll(mb => mb.m_Destroyed);
 			Input.EndFrame();
+		}
+
+		/// <summary>
+		/// Coroutines' yields and delayed destroys are one queue of delayed calls, as in Unity: each that has fallen
+		/// due runs in the order of its due time, the earlier scheduled first on a tie.
+		/// </summary>
+		static void RunDelayedCalls()
+		{
+			List<Delayed> due = s_DelayedDestroys.FindAll(d => d.due <= Time.time);
+			s_DelayedDestroys.RemoveAll(d => d.due <= Time.time);
+			foreach (Coroutine c in s_Coroutines)
+				if (!c.m_Done && (c.Ready || c.m_WaitingFor != null))
+					due.Add(new Delayed { due = c.m_Due, sequence = c.m_Sequence, call = () => { if (!c.m_Done && c.Ready) Messages.Guard(c.Step, () => c.m_Done = true); } });
+			due.Sort((a, b) => a.due != b.due ? a.due.CompareTo(b.due) : a.sequence.CompareTo(b.sequence));
+			foreach (Delayed d in due) d.call();
 		}
 	}
 
