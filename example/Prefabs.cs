@@ -219,11 +219,19 @@ namespace StrataHost
 			lattice.hintDialogPrefab = hintDialog;
 			lattice.tutorialText = Text("Tutorial Text", go.transform, 0, 3.6f, -0.5f, string.Empty);
 
+			// The "Next" text's collider is the preview's hit box (its centre at the preview, above the text), which
+			// RemoveLines switches off; its Button is for the gamepad only (not on the controls layer: a touch is taken
+			// by NextLevelUI's own hit test).
 			GameObject next = Obj("Next Level UI", go.transform, 0, 0, -1f);
 			NextLevelUI ui = Add<NextLevelUI>(next);
-			ui.hitBox = Box(next, 3, 3, 0.5f);
 			ui.nextText = Text("Next Text", next.transform, 0, -1.2f, -0.1f, "Next");
-			Box(ui.nextText.gameObject, 2, 0.6f, 0.2f);
+			BoxCollider hitBox = Box(ui.nextText.gameObject, 3, 3, 0.5f);
+			hitBox.center = new Vector3(0, 1f, 0);
+			ui.hitBox = hitBox;
+			Button nextButton = Add<Button>(ui.nextText.gameObject);
+			nextButton.controller = next;
+			nextButton.function = "TriggerNextLevel";
+			Target(nextButton);
 			ui.frameBox = Mesh("Frame Box", next.transform, 0, 0, 0.05f, 2.6f, Color.white);
 			ui.perfectCrown = Mesh("Perfect Crown", next.transform, 0, 1.4f, -0.1f, 0.6f, new Color(1, 0.85f, 0.2f));
 			ui.perfectText = Text("Perfect Text", next.transform, 0, 1.9f, -0.1f, "Perfect!");

@@ -60,6 +60,25 @@ public class PlayTest : Play
 	}
 
 	[Fact]
+	public void RepeatedTapsOnThePreviewOpenOnlyTheNextLatticeAndTheGamepadGoesOnToo()
+	{
+		LatticeInstance lattice = OpenDawnLattice(0);
+		Solve(lattice, NavigationManager.CurrentLattice);
+		Tap(lattice.nextLevelUI);
+		Tap(lattice.nextLevelUI);
+		Tap(lattice.nextLevelUI);
+		Wait(4);
+		Assert.Equal(1, NavigationManager.currentLatticeIndex);
+
+		// The stick a little up and right of the middle picks the preview; Click goes on.
+		Solve((LatticeInstance)Current, NavigationManager.CurrentLattice);
+		Type("axis 0.07 -0.1", "button Click", "axis 0 0");
+		Wait(4);
+		Assert.Equal(2, NavigationManager.currentLatticeIndex);
+		Assert.IsType<LatticeInstance>(Current);
+	}
+
+	[Fact]
 	public void StripesOutOfOrderDoNotWinAndAnUndoLosesPerfect()
 	{
 		LatticeInstance lattice = OpenDawnLattice(0);
