@@ -31,6 +31,7 @@ namespace StrataHost
 					Remember(type);
 				foreach (System.Type type in typeof(PlayGameServices).Assembly.GetTypes())
 					if (type.Namespace == null) Remember(type);
+				Remember(typeof(View));
 			}
 			foreach (System.Collections.Generic.KeyValuePair<System.Reflection.FieldInfo, object> first in s_Statics)
 			{

@@ -60,6 +60,18 @@ public class PlayTest : Play
 	}
 
 	[Fact]
+	public void TheSquaresLineFollowsAStripeLaid()
+	{
+		LatticeInstance lattice = OpenDawnLattice(0);
+		RowAction first = NavigationManager.CurrentLattice.rowActions[0];
+		View.Report();
+		int before = Output.Length;
+		Lay(lattice, first.rowIndex, first.colorIndex);
+		View.Report();
+		Assert.Matches(@"\[squares\] .*/" + (first.colorIndex + 1), Output.Substring(before));
+	}
+
+	[Fact]
 	public void StripesOutOfOrderDoNotWinAndAnUndoLosesPerfect()
 	{
 		LatticeInstance lattice = OpenDawnLattice(0);
