@@ -11,7 +11,8 @@ namespace StrataHost
 	public static class Program
 	{
 		public const string Usage = "Input lines: down X Y | move X Y | up X Y (mouse button 0, screen pixels 1024x768, origin bottom-left), "
-			+ "key NAME (a KeyCode: Escape, Alpha1...), button NAME (Click, Left Bumper, Right Bumper), axis X Y, wait SECONDS, pause, resume";
+			+ "key NAME (a KeyCode: Escape, Alpha1...), button NAME (Click, Left Bumper, Right Bumper), axis X Y, wait SECONDS, pause, resume; "
+			+ "in the editor: report (ReportColors), update (UpdateColorSquares)";
 
 		public static int Main(string[] args)
 		{
@@ -63,6 +64,13 @@ namespace StrataHost
 				case "pause":
 				case "resume":
 					PlayerLoop.SendApplicationPause(words[0] == "pause");
+					break;
+				case "report":
+				case "update":
+					LevelEditorManager editor = UnityEngine.Object.FindObjectOfType(typeof(LevelEditorManager)) as LevelEditorManager;
+					if (editor == null) return false;
+					if (words[0] == "update") editor.UpdateColorSquares();
+					else Debug.Log("[report] " + string.Join(" ", editor.ReportColors()));
 					break;
 				case "wait":
 					if (words.Length != 2 || !Number(words[1], out a)) return false;
