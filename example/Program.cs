@@ -19,7 +19,7 @@ namespace StrataHost
 			if (Array.IndexOf(args, "editor") >= 0)
 				Scenes.Editor();
 			else
-				Scenes.Game(new Scenes.Settings { trialVersion = Array.IndexOf(args, "trial") >= 0, hintsPurchasable = Array.IndexOf(args, "unlimited-hints") < 0 });
+				Scenes.Game(new Scenes.Settings { trialVersion = Array.IndexOf(args, "trial") >= 0 });
 			Console.WriteLine(Usage);
 			string line;
 			while (!PlayerLoop.quitRequested && (line = Console.ReadLine()) != null)

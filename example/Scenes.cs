@@ -10,7 +10,6 @@ namespace StrataHost
 		public class Settings
 		{
 			public bool trialVersion;
-			public bool hintsPurchasable = true;
 		}
 
 		static System.Collections.Generic.Dictionary<System.Reflection.FieldInfo, object> s_Statics;
@@ -60,7 +59,6 @@ namespace StrataHost
 
 			PlatformSettings platform = Add<PlatformSettings>(Obj("PlatformSettings", scene));
 			platform.trialVersion = settings.trialVersion;
-			platform.hintsPurchasable = settings.hintsPurchasable;
 			Camera(scene);
 			Add<SetManager>(Obj("SetManager", scene)).sets = content.sets;
 			Sound(scene, content);

@@ -6,9 +6,11 @@ using Xunit;
 /// <summary>Job 5: hints.</summary>
 public class HintTest : Play
 {
-	static LatticeInstance OpenDawnLattice(int index, Scenes.Settings settings = null)
+	// hintsSold: the build's setting in the scene's PlatformSettings.
+	static LatticeInstance OpenDawnLattice(int index, Scenes.Settings settings = null, bool hintsSold = true)
 	{
 		TitleScreen title = Launch(settings);
+		PlatformSettings.Instance.hintsPurchasable = hintsSold;
 		foreach (Lattice l in SetManager.Instance.sets[0].waves[0].lattices) l.status = LatticeStatus.Completed;
 		SetManager.Instance.sets[0].waves[1].lattices[1].status = LatticeStatus.Unlocked;
 		OpenWave(OpenSet(title, 0), 1);
@@ -114,7 +116,7 @@ public class HintTest : Play
 		Assert.Contains("Google Play billing: purchase com.cysalix.strata.hints10", Output);
 		Assert.Equal(5, HintsUI.HintsRemaining);
 
-		lattice = OpenDawnLattice(0, new Scenes.Settings { trialVersion = true, hintsPurchasable = true });
+		lattice = OpenDawnLattice(0, new Scenes.Settings { trialVersion = true });
 		Tap(Stripe(OpenHints(lattice), "Get More Stripe").createLineButton);
 		Wait(2);
 		FullVersionDialog dialog = Assert.IsType<FullVersionDialog>(UnityEngine.Object.FindObjectOfType(typeof(FullVersionDialog)));
@@ -126,7 +128,7 @@ public class HintTest : Play
 	[Fact]
 	public void HintsThatAreNotSoldAreUnlimitedAndHaveNoGetMore()
 	{
-		LatticeInstance lattice = OpenDawnLattice(0, new Scenes.Settings { hintsPurchasable = false });
+		LatticeInstance lattice = OpenDawnLattice(0, null, false);
 		HintsUI hints = OpenHints(lattice);
 		Assert.Equal("(Prevents Perfect)", hints.remaining.Text);
 		Assert.Equal(2, hints.stripes.Length);

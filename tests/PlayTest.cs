@@ -7,9 +7,9 @@ using Xunit;
 public class PlayTest : Play
 {
 	// Dawn's first wave (the tutorials) is done, so its second wave is open; the lattice of that index opens.
-	static LatticeInstance OpenDawnLattice(int index, Action<Set> before = null, Scenes.Settings settings = null)
+	static LatticeInstance OpenDawnLattice(int index, Action<Set> before = null)
 	{
-		TitleScreen title = Launch(settings);
+		TitleScreen title = Launch();
 		Set dawn = SetManager.Instance.sets[0];
 		foreach (Lattice l in dawn.waves[0].lattices) l.status = LatticeStatus.Completed;
 		if (before != null) before(dawn);
@@ -150,7 +150,7 @@ public class PlayTest : Play
 		Solve(lattice, NavigationManager.CurrentLattice);
 		Assert.Equal(LatticeStatus.Perfected, NavigationManager.CurrentLattice.status);
 
-		lattice = OpenDawnLattice(1, null, new Scenes.Settings { hintsPurchasable = false });
+		lattice = OpenDawnLattice(1, dawn => PlatformSettings.Instance.hintsPurchasable = false);
 		lattice.NumberOfHintsUsed = 1;
 		Solve(lattice, NavigationManager.CurrentLattice);
 		Assert.Equal(LatticeStatus.Completed, NavigationManager.CurrentLattice.status);

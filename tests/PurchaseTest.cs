@@ -5,32 +5,15 @@ using Xunit;
 /// <summary>Job 6: purchases and the trial. Billing answers unpaid unless a test's own call makes it pay.</summary>
 public class PurchaseTest : Play
 {
-	// The cheat gesture: up, up, down, down, left, right, left, right.
-	static void Cheat()
+	[Fact]
+	public void ASoldSetsWaveAsksToBuyItAndOnlyAPaidPurchaseUnlocksIt()
 	{
-		int[][] strokes = { new[] { 0, 1 }, new[] { 0, 1 }, new[] { 0, -1 }, new[] { 0, -1 }, new[] { -1, 0 }, new[] { 1, 0 }, new[] { -1, 0 }, new[] { 1, 0 } };
-		foreach (int[] s in strokes)
-			Type("down 512 384", string.Format("up {0} {1}", 512 + 100 * s[0], 384 + 100 * s[1]), "wait 0.1");
-	}
-
-	static SetInstance OpenEmber()
-	{
-		TitleScreen title = Launch();
-		Cheat();
-		Assert.True(CheatInput.cheatModeActive);
-		SetInstance tide = OpenSet(title, 1);
+		SetInstance tide = OpenSet(Launch(), 1);
 		Tap(tide.nextSetLine.createLineButton);
 		Wait(3);
 		Tap(((UpsellSetInstance)Current).nextSetLine.createLineButton);
 		Wait(3);
-		return (SetInstance)Current;
-	}
-
-	[Fact]
-	public void ASoldSetsWaveAsksToBuyItAndOnlyAPaidPurchaseUnlocksIt()
-	{
-		PlayerPrefs.SetInt("moreSetPrompt", 1);  // Cheat mode completes the set: its prompt is not wanted here.
-		SetInstance ember = OpenEmber();
+		SetInstance ember = (SetInstance)Current;
 		Assert.Equal("Ember", NavigationManager.CurrentSet.setName);
 		OpenWave(ember, 0);
 		SellSetDialog dialog = Assert.IsType<SellSetDialog>(Object.FindObjectOfType(typeof(SellSetDialog)));
@@ -40,6 +23,8 @@ public class PurchaseTest : Play
 		Wait(1);
 		Assert.Contains("Google Play billing: purchase com.cysalix.strata.ember", Output);
 		Assert.False(NavigationManager.CurrentSet.AllPurchased);
+		Assert.False(NavigationManager.CurrentWave.lattices[0].IsUnlocked);
+		Assert.False(PlayerPrefs.HasKey("EmberPurchased") || PlayerPrefs.HasKey("Spent Real World Money"));
 		Assert.True(dialog != null);
 
 		Tap(dialog.noButton);
@@ -47,7 +32,7 @@ public class PurchaseTest : Play
 		Assert.True(dialog == null);
 		Assert.Same(ember, Current);
 
-		OpenWave(ember, 1);
+		OpenWave(ember, 0);
 		dialog = (SellSetDialog)Object.FindObjectOfType(typeof(SellSetDialog));
 		GoogleIAB.AnswerPaid(true);
 		Tap(dialog.yesButton);
@@ -56,8 +41,19 @@ public class PurchaseTest : Play
 		Assert.True(NavigationManager.CurrentSet.AllPurchased);
 		Assert.Equal(1, PlayerPrefs.GetInt("Spent Real World Money"));
 		Assert.False(AdManager.ShouldShowInterstitials());
-		CheatInput.cheatModeActive = false;
-		Assert.Equal(WaveStatus.Unlocked, NavigationManager.CurrentSet.GetWavesStatus()[0]);
+		OpenLattice(0);
+		Assert.Equal("Ember.1.1", NavigationManager.CurrentLattice.key);
+	}
+
+	[Fact]
+	public void TwoAsksBeforeTheAnswerRecordOnePurchase()
+	{
+		Launch();
+		GoogleIAB.AnswerPaid(true);
+		GoogleProductStore.ShowHintsStoreDialog();
+		GoogleProductStore.ShowHintsStoreDialog();
+		Wait(1);
+		Assert.Equal(15, HintsUI.HintsRemaining);
 	}
 
 	[Fact]

@@ -26,6 +26,9 @@ public static class GoogleProductStore
 
 	public static void BuyProduct(string productId)
 	{
+		// Subscribed once, however often the player asks before the answer comes.
+		GoogleIABManager.purchaseSucceededEvent -= PurchaseSucceeded;
+		GoogleIABManager.purchaseFailedEvent -= PurchaseFailed;
 		GoogleIABManager.purchaseSucceededEvent += PurchaseSucceeded;
 		GoogleIABManager.purchaseFailedEvent += PurchaseFailed;
 		GoogleIAB.purchaseProduct(productId);
