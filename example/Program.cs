@@ -67,7 +67,7 @@ namespace StrataHost
 					break;
 				case "report":
 				case "update":
-					LevelEditorManager editor = UnityEngine.Object.FindObjectOfType(typeof(LevelEditorManager)) as LevelEditorManager;
+					LevelEditorManager editor = LevelEditorManager.Instance;
 					if (editor == null) return false;
 					if (words[0] == "update") editor.UpdateColorSquares();
 					else Debug.Log("[report] " + string.Join(" ", editor.ReportColors()));

@@ -58,8 +58,7 @@ namespace StrataHost
 			// A lattice's squares row by row from the top, each as its wanted colour / the colour on top (the
 			// picker's number, or -); the set's wave squares and the wave's lattice squares as they show.
 			List<string> squares = new List<string>();
-			LevelEditorManager editor = Object.FindObjectOfType(typeof(LevelEditorManager)) as LevelEditorManager;
-			LatticeInstance lattice = screen as LatticeInstance ?? (editor != null ? editor.currentLatticeInstance : null);
+			LatticeInstance lattice = screen as LatticeInstance ?? (LevelEditorManager.Instance != null ? LevelEditorManager.Instance.currentLatticeInstance : null);
 			if (lattice != null)
 			{
 				List<ColorSquare> all = new List<ColorSquare>(lattice.instantiatedColorSquares);
