@@ -66,19 +66,17 @@ public class CloudTest : Play
 		Wait(1);
 		PlayerPrefs.SetInt("Dawn.1.2", 3);
 		Assert.Equal(ColorSquare.PopInState.Outline, dawn.colorSquares[1].popInState);
-		// In the cloud: Dawn's first wave completed (its second lattice only unlocked), a set only the cloud has,
-		// and Tide with a different count of lattices.
-		PlayGameServices.setStateData("Dawn=21220000000000000000000000&Tide=1&Extra=3", 0);
+		// In the cloud: Dawn's first wave completed (its second lattice only unlocked) and one lattice more, as a
+		// later version may have, a set only the cloud has, and Tide with fewer lattices.
+		PlayGameServices.setStateData("Dawn=212200000000000000000000003&Tide=1&Extra=3", 0);
 		Type("pause", "resume");
 		Wait(2);
 		Assert.Equal(3, PlayerPrefs.GetInt("Dawn.1.2"));
 		Assert.Equal(2, PlayerPrefs.GetInt("Dawn.1.1"));
-		Assert.Equal(0, PlayerPrefs.GetInt("Tide.1.1"));
-		// The merge (on the pause) keeps the set only the cloud has and skips Tide, whose count differs; the next
-		// merge (on the resume) adds Tide back from what is kept here.
+		Assert.Equal(1, PlayerPrefs.GetInt("Tide.1.1"));
+		// Sets whose counts differ are merged over the lattices both hold, and nothing of either side is lost.
 		Assert.Contains("Lattice count does not match in set Tide", Output);
-		Assert.Contains("cloud state 0 = Dawn=23220000000000000000000000&Ember=00000000000000000000000000&Frost=00000000000000000000000000&Extra=3\n", Output.Replace("\r", ""));
-		Assert.Equal("Dawn=23220000000000000000000000&Tide=00000000000000000000000000&Ember=00000000000000000000000000&Frost=00000000000000000000000000&Extra=3", Cloud);
+		Assert.Equal("Dawn=232200000000000000000000003&Tide=10000000000000000000000000&Ember=00000000000000000000000000&Frost=00000000000000000000000000&Extra=3", Cloud);
 		Assert.Equal(ColorSquare.PopInState.SolidFaded, dawn.colorSquares[1].popInState);
 	}
 }

@@ -145,8 +145,9 @@ public class CloudManager : MonoBehaviour {
 				List<int> mergedSetItem = new List<int>();
 				
 				if (cloudsetitem.Count != localsetitem.Value.Count) {
-					Debug.LogError("CloudManager: Lattice count does not match in set " + localsetitem.Key + ".  Aborting.");
-					continue;
+					Debug.LogError("CloudManager: Lattice count does not match in set " + localsetitem.Key + ".  Merging, the missing lattices as locked.");
+					while (cloudsetitem.Count < localsetitem.Value.Count) cloudsetitem.Add(0);
+					while (localsetitem.Value.Count < cloudsetitem.Count) localsetitem.Value.Add(0);
 				}
 				
 				for (int i=0; i < localsetitem.Value.Count; ++i) {
