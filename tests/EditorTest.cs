@@ -42,6 +42,12 @@ public class EditorTest : Play
 				expected[column + row * size] = Editor.CurrentLattice.colorScheme.GetColorSchemeIndex(top.line.color);
 			}
 		Assert.Equal(expected, Editor.ReportColors());
+
+		// The next lattice's squares start bare: the touch is read in Update, so the old stripes are gone by the
+		// next physics step.
+		Tap(Arrow("Next Arrow"));
+		Wait(1.5f);
+		Assert.All(Editor.currentLatticeInstance.instantiatedColorSquares, square => Assert.Equal(0, square.ribbonCount));
 	}
 
 	[Fact]

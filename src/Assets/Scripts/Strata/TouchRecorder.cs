@@ -55,7 +55,7 @@ public class TouchRecorder : MonoBehaviour
 
     private List<TouchRecord> touchRecords = new List<TouchRecord>();
 
-    void FixedUpdate()
+    void Update()
     {
         if(Application.platform == RuntimePlatform.IPhonePlayer)
         {
@@ -88,7 +88,7 @@ public class TouchRecorder : MonoBehaviour
                     TouchRecord record = touchRecords.Find(x => x.fingerID == touch.fingerId);
                     if (record != null)
                         record.Add(touch, DateTime.Now);
-                    if (OnTouchMove != null)
+                    if (record != null && OnTouchMove != null)
                         OnTouchMove(record);
                 }
             }
