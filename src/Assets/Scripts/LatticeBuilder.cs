@@ -44,6 +44,7 @@ public class LatticeBuilder : MonoBehaviour
     
     public void OpenWaveAtCurrentLattice() 
     {
+        currentLattice = NavigationManager.CurrentLattice;
         currentLatticeInstance = Instantiate(latticeInstancePrefab) as LatticeInstance;
         console.Activate(currentLattice);   
     }

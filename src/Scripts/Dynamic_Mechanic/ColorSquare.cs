@@ -167,7 +167,7 @@ public class ColorSquare : MonoBehaviour {
     }
 
     private void OnTriggerExit(Collider collider) {
-        if (!isReactive) return;
+        if (!isReactive || !hasRibbon) return;
 
         ribbonCount--;
         colorRibbonList.RemoveAt(0);

@@ -11,7 +11,7 @@ public class WaveColorPreview : MonoBehaviour {
             return 0;
         
         int colorCount = 2;
-        if(lattice.colorScheme.colors.Length == 5)
+        if(lattice.colorScheme.colors.Length >= 5)
             colorCount = 3;
         
         float initialSpacing = latticeInstance.squareSpacing;
