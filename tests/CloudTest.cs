@@ -74,7 +74,7 @@ public class CloudTest : Play
 		Assert.Equal(3, PlayerPrefs.GetInt("Dawn.1.2"));
 		Assert.Equal(2, PlayerPrefs.GetInt("Dawn.1.1"));
 		Assert.Equal(1, PlayerPrefs.GetInt("Tide.1.1"));
-		// Sets whose counts differ are merged over the lattices both hold, and nothing of either side is lost.
+		// Sets whose counts differ are merged too, a lattice one side lacks as locked: nothing of either side is lost.
 		Assert.Contains("Lattice count does not match in set Tide", Output);
 		Assert.Equal("Dawn=232200000000000000000000003&Tide=10000000000000000000000000&Ember=00000000000000000000000000&Frost=00000000000000000000000000&Extra=3", Cloud);
 		Assert.Equal(ColorSquare.PopInState.SolidFaded, dawn.colorSquares[1].popInState);

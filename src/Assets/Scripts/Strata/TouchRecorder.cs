@@ -87,9 +87,11 @@ public class TouchRecorder : MonoBehaviour
                 {
                     TouchRecord record = touchRecords.Find(x => x.fingerID == touch.fingerId);
                     if (record != null)
+                    {
                         record.Add(touch, DateTime.Now);
-                    if (record != null && OnTouchMove != null)
-                        OnTouchMove(record);
+                        if (OnTouchMove != null)
+                            OnTouchMove(record);
+                    }
                 }
             }
         }
