@@ -227,7 +227,7 @@ public class NavButtonController : MonoBehaviour
 		
 		Rangef alphaRange = onOff ? new Rangef(0,1) : new Rangef(1,0);
 	    float duration = 0.3f;
-	    float frequency = (float)1f/(float)60f;
+	    float frequency = 1f/60f;
 	    
 	    float t = 0;
 	    while(t <= duration)
@@ -324,7 +324,7 @@ public class NavButtonController : MonoBehaviour
     IEnumerator HideButtonsCoroutine() 
     {
         float duration = 0.25f;
-        float frequency = (float)1f/(float)60f;
+        float frequency = 1f/60f;
         
         
         

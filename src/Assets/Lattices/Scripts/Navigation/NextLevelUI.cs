@@ -86,7 +86,7 @@ public class NextLevelUI : MonoBehaviour
 
       float latticeScale = screen.squareSpacing / (previewSquarePrefab.transform.localScale.x * 1.1f * lattice.size);
       float squareSpacing = previewSquarePrefab.transform.localScale.x * 1.1f * latticeScale;
-      float latticeSize = ((float)lattice.size) * squareSpacing;
+      float latticeSize = lattice.size * squareSpacing;
 
       GameObject preview = new GameObject("Preview");
       preview.transform.parent = transform;
@@ -112,7 +112,7 @@ public class NextLevelUI : MonoBehaviour
           GameObject previewSquare = Instantiate(previewSquarePrefab) as GameObject;
           previewSquare.transform.parent = preview.transform;
           previewSquare.transform.localScale = previewSquare.transform.localScale * latticeScale;
-          previewSquare.transform.localPosition = new Vector3((float)column * squareSpacing, (float)row * squareSpacing, 0f);
+          previewSquare.transform.localPosition = new Vector3(column * squareSpacing, row * squareSpacing, 0f);
           previewSquare.transform.localRotation = Quaternion.identity;
           previewSquare.renderer.material.color = color;
 
@@ -124,7 +124,7 @@ public class NextLevelUI : MonoBehaviour
       nextText.GetComponent<TextMesh>().text = Localize.Get("Next");
       nextText.transform.localPosition = new Vector3(0f, -latticeCenter - .65f, nextText.transform.localPosition.z);
 
-      perfectCrown.transform.localPosition = frameBox.transform.localPosition + Vector3.up * (1f) - Vector3.right * .6f;
+      perfectCrown.transform.localPosition = frameBox.transform.localPosition + Vector3.up * 1f - Vector3.right * .6f;
 
       Localize.SetFont(perfectText.GetComponent<TextMesh>());
       perfectText.Text = Localize.Get(perfectText.Text);
@@ -165,7 +165,7 @@ public class NextLevelUI : MonoBehaviour
       nextText.Text = Localize.Get("Complete");
       nextText.transform.localPosition = new Vector3(0f, -squareSize / 2f - .5f, nextText.transform.localPosition.z);
 
-      perfectCrown.transform.localPosition = frameBox.transform.localPosition + Vector3.up * (1f) - Vector3.right * .6f;
+      perfectCrown.transform.localPosition = frameBox.transform.localPosition + Vector3.up * 1f - Vector3.right * .6f;
 
       if (NavigationManager.CurrentLattice.tutorial != null)
       {
@@ -186,7 +186,7 @@ public class NextLevelUI : MonoBehaviour
     yield return new WaitForSeconds(delay);
 
     float duration = .3f;
-    float frequency = 0.016666668f;
+    float frequency = 1f/60f;
 
     if (NavigationManager.CurrentLattice.status == LatticeStatus.Perfected && NavigationManager.CurrentLattice.tutorial == null)
     {
@@ -314,7 +314,7 @@ public class NextLevelUI : MonoBehaviour
     float duration = .75f;
 		while(timer < duration) {
 			if(timer < duration * .5f) {
-				float erpValue = (2f * timer / duration);;
+				float erpValue = (2f * timer / duration);
           transform.localScale = homeScale + Vector3.one * Mathfx.Hermite(0f, scaleFactor, erpValue);
 			}
 			else {
