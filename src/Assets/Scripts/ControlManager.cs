@@ -50,7 +50,6 @@ public class ControlManager : MonoBehaviour {
 		if(Camera.main == null) {
 			return;
 		}
-		Vector3 screenCenter = new Vector3(Camera.main.pixelWidth / 2, Camera.main.pixelHeight / 2, 0);
 		Vector2 AxisInput = new Vector2 (Input.GetAxisRaw ("x"), -Input.GetAxisRaw ("y"));
 		if (AxisInput.x == 0 && AxisInput.y == 0) {
 			cursorObject.SetTarget(Vector3.zero);

@@ -128,8 +128,8 @@ public class LevelEditorManager : MonoBehaviour {
 		swapList.Clear();
 		swapList = null;
 		foreach(LineController lineControllerToActivate in randomLineOrder) {
-			int randomColorScheme = Random.Range(0, currentLattice.colorScheme.colors.Length);
-			lineControllerToActivate.ForceCreate(currentLattice.colorScheme.colors[randomColorScheme]);
+			int randomColorIndex = Random.Range(0, currentLattice.colorScheme.colors.Length);
+			lineControllerToActivate.ForceCreate(currentLattice.colorScheme.colors[randomColorIndex]);
 			yield return new WaitForSeconds(0.2f);
 		}
 	}

@@ -113,17 +113,17 @@ public class NavigationManager : ScreenInstance {
 		backTransition.velocity = transition.velocity;
 	}
 
-	public static System.DateTime firstLauncheDate;
+	public static System.DateTime firstLaunchDate;
 	void Start() {
-		firstLauncheDate = System.DateTime.UtcNow;
+		firstLaunchDate = System.DateTime.UtcNow;
 		if(PlayerPrefs.HasKey("First Launch Date")) {
-			firstLauncheDate = System.DateTime.Parse(PlayerPrefs.GetString("First Launch Date"));
+			firstLaunchDate = System.DateTime.Parse(PlayerPrefs.GetString("First Launch Date"));
 		} else {
-			PlayerPrefs.SetString("First Launch Date", firstLauncheDate.ToString());
+			PlayerPrefs.SetString("First Launch Date", firstLaunchDate.ToString());
 			PlayerPrefs.Save();
-			Hashtable hashT = new Hashtable();
-			hashT.Add("UTC Time", firstLauncheDate.ToString());
-			Analytics.LogEvent ("First Launch", hashT);
+			Hashtable analyticsTable = new Hashtable();
+			analyticsTable.Add("UTC Time", firstLaunchDate.ToString());
+			Analytics.LogEvent ("First Launch", analyticsTable);
 		}
 		if(PlayerPrefs.HasKey("Initial Hint Payout") == false) {
 			HintsUI.HintsRemaining = 5;
@@ -215,8 +215,8 @@ public class NavigationManager : ScreenInstance {
 			break;
 		case ScreenType.Wave:
 			if(fadedLinesForWaveAndLattice != null) {
-				fadedLinesForWaveAndLattice.gameObject.BroadcastMessage("FadeOut", 0.4f);
-				Destroy(fadedLinesForWaveAndLattice.gameObject, 0.4f);
+				fadedLinesForWaveAndLattice.BroadcastMessage("FadeOut", 0.4f);
+				Destroy(fadedLinesForWaveAndLattice, 0.4f);
 			}
 			break;
 		case ScreenType.Lattice:

@@ -176,7 +176,6 @@ public class ColorSquare : MonoBehaviour {
             return;
         }
 
-        Color hitLineColor = Color;
         if (IsGameSquare) {
             BloopEmpty();
         } else {
@@ -651,12 +650,12 @@ public class ColorSquare : MonoBehaviour {
         StrataSoundManager.Instance.PlayBadBloop();
 
         float duration = 0.3f;
-        float freqency = 1 / 60f;
+        float frequency = 1 / 60f;
         Rangef alphaRange = new Rangef(0f, 0.4f);
         Rangef scaleRange = new Rangef(1.5f, 0.8f);
         float outlineDurationOffset = 5 / 7f;
 
-        for (float t = duration; t > 0; t -= freqency) {
+        for (float t = duration; t > 0; t -= frequency) {
             float sequence = (1 - t / duration);
             float scale = Mathfx.Sinerp(scaleRange.min, scaleRange.max, sequence);
             effectSquare.transform.localScale = solid.transform.localScale * scale;
@@ -665,16 +664,16 @@ public class ColorSquare : MonoBehaviour {
                 outline.transform.localScale = effectSquare.transform.localScale;
             }
 
-            yield return new WaitForSeconds(freqency);
+            yield return new WaitForSeconds(frequency);
         }
 
         duration = 0.1f;
         Vector3 startScale = outline.transform.localScale;
 
-        for (float t = duration; t > 0; t -= freqency) {
+        for (float t = duration; t > 0; t -= frequency) {
             float sequence = t / duration;
             outline.transform.localScale = Vector3x.Sinerp(solid.transform.localScale, startScale, sequence);
-            yield return new WaitForSeconds(freqency);
+            yield return new WaitForSeconds(frequency);
         }
 
         outline.transform.localScale = solid.transform.localScale;

@@ -567,9 +567,7 @@ public class LatticeInstance : ScreenInstance
 		
 		float squareWidthAcrossCorners = sqrttwo * springFromEdgeToEdgeWidthWithPadding;
 		
-		float scaleFactor = widthAcrossCorners * targetWidthPercentage/squareWidthAcrossCorners;
-		
-		return scaleFactor;
+		return widthAcrossCorners * targetWidthPercentage/squareWidthAcrossCorners;
 	}
 	
 	public void UpdateColorSquares()

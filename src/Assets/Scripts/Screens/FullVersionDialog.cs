@@ -20,7 +20,7 @@ public class FullVersionDialog : MonoBehaviour
 		
 		StartCoroutine("AnimateInHelper");
 		
-		Localize.SetFont( text.GetComponent<TextMesh>() );
+		Localize.SetFont( text );
 		text.text = Localize.Get(text.text);
 		
 		Localize.SetFont( yesLabel.GetComponent<TextMesh>() );

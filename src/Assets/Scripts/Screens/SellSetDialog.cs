@@ -34,7 +34,7 @@ public class SellSetDialog : MonoBehaviour
 		}
 	
 		
-		Localize.SetFont( text.GetComponent<TextMesh>() );
+		Localize.SetFont( text );
 		text.text =  Localize.Get("Purchase") + ": " + Localize.Get(NavigationManager.CurrentSet.setName) + "\n(" + numberOfLattices.ToString() + " " + Localize.Get("puzzles") + ")";
 		
 		Localize.SetFont( yesLabel.GetComponent<TextMesh>() );

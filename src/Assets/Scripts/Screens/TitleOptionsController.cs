@@ -71,9 +71,7 @@ public class TitleOptionsController : MonoBehaviour
 	
 	void SetSoundButtonMaterial()
 	{
-		bool enabled = StrataSoundManager.SoundEnabled;
-		
-		if( enabled ){
+		if( StrataSoundManager.SoundEnabled ){
 			soundButton.renderer.material = soundOn;
 		}
 		else{

@@ -682,8 +682,8 @@ public class LineController : Control
 		float currentDistance = 0f;
 		float xDist = Mathf.Abs(gameObject.transform.position.x - Camera.main.transform.position.x);
 		float yDist = Mathf.Abs(gameObject.transform.position.y - Camera.main.transform.position.y);
-		float sqrtMag = xDist*xDist + yDist*yDist;
-		if(sqrtMag < 1000)
+		float sqrMag = xDist*xDist + yDist*yDist;
+		if(sqrMag < 1000)
 		{
 			StrataSoundManager.Instance.PlayLineSound();
 		}

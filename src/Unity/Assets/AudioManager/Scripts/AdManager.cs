@@ -68,13 +68,13 @@ public class AdManager : MonoBehaviour {
 	
 	void AndroidEnable()
 	{
-		ChartboostAndroidManager.didFinishInterstitialEvent += OnChartboostAndroidInterstitalFinished;
+		ChartboostAndroidManager.didFinishInterstitialEvent += OnChartboostAndroidInterstitialFinished;
 		ChartboostAndroidManager.didFailToCacheInterstitialEvent += OnChartboostAndroidInterstitialCacheFailed;
 	}
 	
 	void AndroidDisable()
 	{
-		ChartboostAndroidManager.didFinishInterstitialEvent -= OnChartboostAndroidInterstitalFinished;
+		ChartboostAndroidManager.didFinishInterstitialEvent -= OnChartboostAndroidInterstitialFinished;
 		ChartboostAndroidManager.didFailToCacheInterstitialEvent -= OnChartboostAndroidInterstitialCacheFailed;
 	}
 	
@@ -110,7 +110,7 @@ public class AdManager : MonoBehaviour {
 		}
 	}
 	
-	void OnChartboostAndroidInterstitalFinished(string result)
+	void OnChartboostAndroidInterstitialFinished(string result)
 	{
 		if (lastCampaign != string.Empty)
 			ChartboostAndroid.cacheInterstitial(lastCampaign);

@@ -63,7 +63,7 @@ public class CloudManager : MonoBehaviour {
 	
 	void HandleGoogleCloudDataFailed (string s) {
 		if (s.Contains("2002")) {
-			FillLocalProgessDictionary();
+			FillLocalProgressDictionary();
 			
 			StringBuilder text = new StringBuilder();
 			foreach(KeyValuePair<string,List<int> > kvp in localProgressDictionary)
@@ -88,7 +88,7 @@ public class CloudManager : MonoBehaviour {
 		BeginCloudMerge();
 	}
 	
-	void FillLocalProgessDictionary()
+	void FillLocalProgressDictionary()
 	{		
 		localProgressDictionary.Clear();
 		foreach (Set set in SetManager.Instance.sets) {
@@ -119,9 +119,8 @@ public class CloudManager : MonoBehaviour {
 		foreach(var set in setsStatus)
 		{
 			string[] s = set.Split(new string[] {"="}, 2, System.StringSplitOptions.None);
-			string m = s[1];
 			List<int> statusList = new List<int>();
-			foreach(char st in m)
+			foreach(char st in s[1])
 			{
 				statusList.Add((int)char.GetNumericValue(st));
 			}
@@ -146,8 +145,8 @@ public class CloudManager : MonoBehaviour {
 				
 				if (cloudsetitem.Count != localsetitem.Value.Count) {
 					Debug.LogError("CloudManager: Lattice count does not match in set " + localsetitem.Key + ".  Merging, the missing lattices as locked.");
-					while (cloudsetitem.Count < localsetitem.Value.Count) cloudsetitem.Add(0);
-					while (localsetitem.Value.Count < cloudsetitem.Count) localsetitem.Value.Add(0);
+					while (cloudsetitem.Count < localsetitem.Value.Count) cloudsetitem.Add((int)LatticeStatus.Locked);
+					while (localsetitem.Value.Count < cloudsetitem.Count) localsetitem.Value.Add((int)LatticeStatus.Locked);
 				}
 				
 				for (int i=0; i < localsetitem.Value.Count; ++i) {
@@ -170,28 +169,28 @@ public class CloudManager : MonoBehaviour {
 		
 		//Set new dictionary
 		
-		StringBuilder astring = new StringBuilder();
+		StringBuilder mergedText = new StringBuilder();
 		
 		foreach(KeyValuePair<string,List<int> > kvp in mergedDictionaryTemp)
 		{
-			astring.Append(kvp.Key);
-			astring.Append("=");
+			mergedText.Append(kvp.Key);
+			mergedText.Append("=");
 			
 			foreach (int c in kvp.Value) {
-				astring.Append(c);
+				mergedText.Append(c);
 			}
 			
-			astring.Append("&");
+			mergedText.Append("&");
 		}
-		astring.Remove(astring.Length-1,1);
+		mergedText.Remove(mergedText.Length-1,1);
 		
 		mergedDictionary = mergedDictionaryTemp;
-		mergedDataString = astring.ToString();
+		mergedDataString = mergedText.ToString();
 	}
 	
 	void MergeAndCommit()
 	{
-		FillLocalProgessDictionary();
+		FillLocalProgressDictionary();
 		FillCloudProgressDictionary();
 		FillMergedStatusDictionaryAdditively();
 		

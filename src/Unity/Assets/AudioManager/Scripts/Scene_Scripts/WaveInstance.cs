@@ -114,16 +114,15 @@ public class WaveInstance : ScreenInstance {
 		transform.localScale = new Vector3(transform.localScale.x, transform.localScale.y, 1f);
 
 		if (waveColorPreviewUI != null) {
-			Vector3	squareFloorSpacing	= pos;
 			Vector3 squareSpacing = new Vector3(spacing, spacing, 0) * 1.1f; // 10% buffer from square
-			float size_val = waveColorPreviewUI.EstimatePreviewSize(latticeInstancePrefab) / spacing / latticeInstancePrefab.GetScaleFactor(size);
-			waveColorPreviewUI.transform.localPosition = squareFloorSpacing - squareSpacing * size_val;
+			float previewSize = waveColorPreviewUI.EstimatePreviewSize(latticeInstancePrefab) / spacing / latticeInstancePrefab.GetScaleFactor(size);
+			waveColorPreviewUI.transform.localPosition = pos - squareSpacing * previewSize;
 			
 			// Divide out the ancestors' scale so the preview is not scaled by its parents.
-			Vector3 originalScale = waveColorPreviewUI.transform.localScale;
+			Vector3 previewScale = waveColorPreviewUI.transform.localScale;
 			Vector3 ancestorScale = waveColorPreviewUI.transform.lossyScale;
-			waveColorPreviewUI.transform.localScale = new Vector3(originalScale.x / ancestorScale.x,
-				originalScale.y / ancestorScale.y, originalScale.z / ancestorScale.z);
+			waveColorPreviewUI.transform.localScale = new Vector3(previewScale.x / ancestorScale.x,
+				previewScale.y / ancestorScale.y, previewScale.z / ancestorScale.z);
 			
 			waveColorPreviewUI.Initialize(latticeInstancePrefab);
 		}
@@ -275,8 +274,7 @@ public class WaveInstance : ScreenInstance {
 			yield return null;
 		
 		while (instantiatedColorSquareButtons.Count > 0) {
-			GameObject tempButton = instantiatedColorSquareButtons[instantiatedColorSquareButtons.Count - 1].gameObject;
-			Destroy(tempButton);
+			Destroy(instantiatedColorSquareButtons[instantiatedColorSquareButtons.Count - 1].gameObject);
 			instantiatedColorSquareButtons.RemoveAt(instantiatedColorSquareButtons.Count - 1);
 		}
 		gameObject.SetActive(false);
