@@ -1,9 +1,8 @@
 using System.Text.RegularExpressions;
-using StrataHost;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 7: cloud save and achievements.</summary>
+/// <summary>Cloud save and achievements.</summary>
 public class CloudTest : Play
 {
 	// Dawn's tutorial wave done; the second wave's first lattice solved.

@@ -2,7 +2,7 @@ using StrataHost;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 10: the level-editor scene.</summary>
+/// <summary>The level-editor scene.</summary>
 public class EditorTest : Play
 {
 	static LevelEditorManager Editor { get { return LevelEditorManager.Instance; } }

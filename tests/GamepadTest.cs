@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 9: the gamepad and the cheat gesture.</summary>
+/// <summary>The gamepad and the cheat gesture.</summary>
 public class GamepadTest : Play
 {
 	// Points the stick, clicks on what the cursor picked, lets the stick go.

@@ -3,7 +3,7 @@ using StrataHost;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 5: hints.</summary>
+/// <summary>Hints.</summary>
 public class HintTest : Play
 {
 	// hintsSold: the build's setting in the scene's PlatformSettings.
@@ -146,7 +146,7 @@ public class HintTest : Play
 		OpenWave(OpenSet(title, 1), 0);
 		LatticeInstance lattice = OpenLattice(0);
 		Wait(2);
-		HintDialog prompt = Assert.IsType<HintDialog>(UnityEngine.Object.FindObjectOfType(typeof(HintDialog)));
+		Assert.IsType<HintDialog>(UnityEngine.Object.FindObjectOfType(typeof(HintDialog)));
 		Tap(GameObject.Find("Hint Dialog(Clone)/Show Me").GetComponent<Button>());
 		Wait(3);
 		Assert.IsType<HintsUI>(Current);

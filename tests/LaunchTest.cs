@@ -2,7 +2,7 @@ using StrataHost;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 1: launch and the title screen.</summary>
+/// <summary>Launch and the title screen.</summary>
 public class LaunchTest : Play
 {
 	[Fact]

@@ -2,7 +2,7 @@ using StrataHost;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 2: navigation and the set screen.</summary>
+/// <summary>Navigation and the set screen.</summary>
 public class NavigationTest : Play
 {
 	[Fact]
@@ -24,7 +24,7 @@ public class NavigationTest : Play
 		Assert.Equal("Tide", NavigationManager.CurrentSet.setName);
 
 		// The next launch crawls back to the last set viewed once the title's line is swiped.
-		SetInstance crawled = OpenSet(Launch(), 0);
+		OpenSet(Launch(), 0);
 		Wait(3);
 		Assert.Equal("Tide", NavigationManager.CurrentSet.setName);
 		Type("key Escape");

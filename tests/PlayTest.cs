@@ -3,7 +3,7 @@ using StrataHost;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 3: pick and play a lattice.</summary>
+/// <summary>Pick and play a lattice.</summary>
 public class PlayTest : Play
 {
 	// Dawn's first wave (the tutorials) is done, so its second wave is open; the lattice of that index opens.
@@ -184,7 +184,7 @@ public class PlayTest : Play
 		Tap(lattice.nextLevelUI);
 		Wait(4);
 		Assert.DoesNotContain("showing interstitial", Output);
-		WaveInstance wave = Assert.IsType<WaveInstance>(Current);
+		Assert.IsType<WaveInstance>(Current);
 		Assert.True(NavigationManager.CurrentWave.AllCompleted);
 		Wait(1);
 		Assert.All(UnityEngine.Object.FindObjectsOfType(typeof(ColorSquareButton)), b => Assert.Equal(ColorSquare.PopInState.Solid, ((ColorSquareButton)b).myColorSquare.popInState));

@@ -2,7 +2,7 @@ using StrataHost;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 6: purchases and the trial. Billing answers unpaid unless a test's own call makes it pay.</summary>
+/// <summary>Purchases and the trial. Billing answers unpaid unless a test's own call makes it pay.</summary>
 public class PurchaseTest : Play
 {
 	[Fact]

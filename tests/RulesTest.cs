@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>The rules the jobs rest on that need no scene: lattices, statuses, colour schemes.</summary>
+/// <summary>The game's rules that need no scene: lattices, statuses, colour schemes.</summary>
 public class RulesTest : Play
 {
 	static Lattice Lattice(string key, params int[] rowActions)

@@ -3,7 +3,7 @@ using StrataHost;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 8: sound.</summary>
+/// <summary>Sound.</summary>
 public class SoundTest : Play
 {
 	[Fact]

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 4: tutorial lattices.</summary>
+/// <summary>Tutorial lattices.</summary>
 public class TutorialTest : Play
 {
 	static LatticeInstance OpenTutorial(int index)
@@ -87,7 +87,6 @@ public class TutorialTest : Play
 		Tap(demo.nextLevelUI);
 		Wait(3);
 		LatticeInstance play = (LatticeInstance)Current;
-		Lattice data = NavigationManager.CurrentLattice;
 
 		// Column 0 in colour 1, then row 0 in colour 1 over it: square (0, 0) wants colour 0.
 		Lay(play, 0, 1);
