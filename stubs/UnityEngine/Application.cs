@@ -96,7 +96,6 @@ namespace UnityEngine
 
 		public static void SetInt(string key, int value) { Values[key] = JsonSerializer.SerializeToElement(value); }
 		public static void SetString(string key, string value) { Values[key] = JsonSerializer.SerializeToElement(value); }
-		public static void DeleteAll() { Values.Clear(); }
 
 		public static void Save()
 		{

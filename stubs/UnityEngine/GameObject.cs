@@ -84,8 +84,6 @@ namespace UnityEngine
 			Messages.Send(this, methodName, value, options, false);
 		}
 
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-
 		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
 			Messages.Send(this, methodName, parameter, options, true);

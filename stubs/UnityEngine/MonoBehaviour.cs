@@ -28,7 +28,7 @@ namespace UnityEngine
 		internal int m_Sequence;
 		internal Coroutine m_WaitingFor;
 
-		/// <summary>Runs the routine to its next yield; false once it has ended.</summary>
+		/// <summary>Runs the routine to its next yield.</summary>
 		internal void Step()
 		{
 			m_LastStep = Time.frameCount;

@@ -11,8 +11,6 @@ namespace UnityEngine
 	{
 		/// <summary>Set by Application.Quit: the host ends.</summary>
 		public static bool quitRequested;
-		/// <summary>Exceptions thrown by the game's messages; logged and passed over, as Unity does.</summary>
-		public static readonly List<Exception> exceptions = new List<Exception>();
 
 		/// <summary>Runs one frame of Time.deltaTime game time.</summary>
 		public static void RunFrame() { Scene.RunFrame(); }
@@ -47,7 +45,6 @@ namespace UnityEngine
 			Time.frameCount = 0;
 			Input.Reset();
 			quitRequested = false;
-			exceptions.Clear();
 		}
 	}
 
@@ -402,7 +399,6 @@ namespace UnityEngine
 			catch (Exception e)
 			{
 				if (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
-				PlayerLoop.exceptions.Add(e);
 				Debug.LogError(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
 				if (onError != null) onError();
 			}

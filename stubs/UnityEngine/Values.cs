@@ -149,7 +149,6 @@ namespace UnityEngine
 		public static float Abs(float f) { return Math.Abs(f); }
 		public static float Max(float a, float b) { return a > b ? a : b; }
 		public static int Max(int a, int b) { return a > b ? a : b; }
-		public static float Min(float a, float b) { return a < b ? a : b; }
 		public static int Min(int a, int b) { return a < b ? a : b; }
 		public static float Round(float f) { return (float)Math.Round(f); }
 		public static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
@@ -249,7 +248,5 @@ namespace UnityEngine
 		static System.Random s_Random = new System.Random();
 		/// <summary>An int in [min, max).</summary>
 		public static int Range(int min, int max) { return max <= min ? min : s_Random.Next(min, max); }
-		/// <summary>A float in [min, max].</summary>
-		public static float Range(float min, float max) { return min + (float)s_Random.NextDouble() * (max - min); }
 	}
 }
