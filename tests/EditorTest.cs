@@ -64,11 +64,13 @@ public class EditorTest : Play
 		Assert.Equal("Dawn.2.1", Editor.CurrentLattice.key);
 		Tap(Arrow("Previous Arrow"));
 		Wait(1);
-		Assert.Equal("Dawn.1.1", Editor.CurrentLattice.key);
+		Assert.Equal("Dawn.1.4", Editor.CurrentLattice.key);
 		Editor.OpenWaveAtLattice(99, 99);
 		Assert.Equal("Frost.4.9", Editor.CurrentLattice.key);
+		int before = Output.Length;
 		Tap(Arrow("Next Arrow"));
 		Wait(1);
+		Assert.Contains("Warning: You are out of Lattices or Levels!", Output.Substring(before));
 		Assert.Equal("Frost.4.1", Editor.CurrentLattice.key);
 	}
 
@@ -85,5 +87,13 @@ public class EditorTest : Play
 			Assert.Equal(data.colorScheme.colors[data.lattice[i]] - new Color(0, 0, 0, 0.5f), square.renderer.material.color);
 			Assert.Equal(data.colorScheme.colors[data.lattice[i]], square.colorToMatch);
 		}
+
+		// A 3x3 lattice made 2x2: the lattice is opened again with its four squares.
+		Editor.OpenWaveAtLattice(2, 0);
+		Wait(1);
+		Editor.CurrentLattice.rowActions = data.rowActions;
+		Editor.CurrentLattice.InflateFromRowActions(data.rowActions);
+		Editor.UpdateColorSquares();
+		Assert.Equal(4, Editor.currentLatticeInstance.instantiatedColorSquares.Count);
 	}
 }

@@ -37,12 +37,12 @@ public class LevelEditorManager : MonoBehaviour {
 		waveIndex = Mathf.Max(0, waveIndex);
 		latticeIndex = Mathf.Max(0, latticeIndex);
 			
-		waveIndex = Mathf.Min(waves.Length - 1, waveIndex);
-		latticeIndex = Mathf.Min(waves[waveIndex].lattices.Length - 1, latticeIndex);
-		
 		if(waves.Length <= waveIndex || waves[waveIndex].lattices.Length <= latticeIndex) {
 			Debug.LogWarning("You are out of Lattices or Levels!");
 		}
+		waveIndex = Mathf.Min(waves.Length - 1, waveIndex);
+		latticeIndex = Mathf.Min(waves[waveIndex].lattices.Length - 1, latticeIndex);
+		
 		currentWaveIndex = waveIndex;
 		currentLatticeIndex = latticeIndex;
 		currentLattice = waves[waveIndex].lattices[latticeIndex];
@@ -69,7 +69,7 @@ public class LevelEditorManager : MonoBehaviour {
 		}
 		ConsoleController.Instance.Deactivate();
 		if(currentLatticeIndex <= 0) { //wave is done
-			OpenWaveAtLattice(currentWaveIndex - 1, 0);
+			OpenWaveAtLattice(currentWaveIndex - 1, currentWaveIndex > 0 ? waves[currentWaveIndex - 1].lattices.Length - 1 : 0);
 		} else {
 			OpenWaveAtLattice(currentWaveIndex, currentLatticeIndex - 1);
 		}

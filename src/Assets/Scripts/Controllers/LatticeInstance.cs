@@ -183,7 +183,7 @@ public class LatticeInstance : ScreenInstance
 		{
 			RowAction rowAction = lattice.rowActions[rowActionIndex];
 			LineController currentStrip = allColorStrips[rowAction.rowIndex];
-			if(rowAction.colorIndex >= 0 && rowAction.colorIndex <= lattice.colorScheme.colors.Length)
+			if(rowAction.colorIndex >= 0 && rowAction.colorIndex < lattice.colorScheme.colors.Length)
 			{
 				currentStrip.SetHint(rowActionIndex + 1, lattice.colorScheme.colors[rowAction.colorIndex]);
 			}
@@ -572,7 +572,7 @@ public class LatticeInstance : ScreenInstance
 	
 	public void UpdateColorSquares()
 	{
-		if(instantiatedColorSquares.Count > lattice.lattice.Length * lattice.lattice.Length) // In case we un-double-back
+		if(instantiatedColorSquares.Count > lattice.lattice.Length) // In case we un-double-back
 		{
 			return;
 		}
