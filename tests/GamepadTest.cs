@@ -25,7 +25,12 @@ public class GamepadTest : Play
 		ColorScheme colors = NavigationManager.CurrentLattice.colorScheme;
 		Assert.Equal(colors.colors[0], ConsoleController.Instance.SelectedColor);
 
-		Type("button Right Bumper", "button Right Bumper");
+		// The picker let go shrinks back along the way; it doesn't jump.
+		Object picked = System.Array.Find(Object.FindObjectsOfType(typeof(ColorPickerLineMesh)), p => ((ColorPickerLineMesh)p).color == colors.colors[0]);
+		ColorPickerLineMesh picker = (ColorPickerLineMesh)picked;
+		Type("button Right Bumper", "wait 0.1");
+		Assert.True(picker.GetComponent<MeshFilter>().mesh.vertices[2].y > picker.unselectedLength);
+		Type("button Right Bumper");
 		Assert.Equal(colors.colors[2], ConsoleController.Instance.SelectedColor);
 		Type("button Left Bumper");
 		Assert.Equal(colors.colors[1], ConsoleController.Instance.SelectedColor);

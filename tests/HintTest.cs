@@ -98,6 +98,8 @@ public class HintTest : Play
 		Wait(3);
 		Assert.Equal(10, HintsUI.HintsRemaining);
 		Assert.Equal(1, PlayerPrefs.GetInt("Spent Real World Money"));
+		// The count slides in anew and the old one is gone.
+		Assert.Single(Array.FindAll(UnityEngine.Object.FindObjectsOfType(typeof(TextMesh)), t => ((TextMesh)t).text.EndsWith("remaining")));
 
 		// The return arrow goes back to the lattice.
 		Button back = lattice.instantiatedNavButtons.buttons[3].GetComponent<Button>();

@@ -81,8 +81,16 @@ public class NavigationTest : Play
 		Assert.Equal(ColorSquare.PopInState.Outline, set.colorSquares[3].popInState);
 		Assert.Equal(0f, set.perfectCrown.alpha);
 
-		// Coming back from a wave refreshes the squares.
+		// A touch that starts on a wave's square and ends off it leaves the square as it was.
 		OpenWave(set, 2);
+		Object square = System.Array.Find(Object.FindObjectsOfType(typeof(ColorSquareButton)), b => ((ColorSquareButton)b).myColorSquare.number.Text == "1");
+		ColorSquare first = ((ColorSquareButton)square).myColorSquare;
+		float alpha = first.solid.alpha;
+		Vector3 at = Camera.main.WorldToScreenPoint(first.transform.position);
+		Type(string.Format("down {0:0} {1:0}", at.x, at.y), "up 1000 20");
+		Assert.Equal(alpha, first.solid.alpha);
+
+		// Coming back from a wave refreshes the squares.
 		foreach (Wave w in dawn.waves)
 			foreach (Lattice l in w.lattices) l.status = LatticeStatus.Perfected;
 		Type("key Escape");

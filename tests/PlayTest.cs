@@ -126,6 +126,12 @@ public class PlayTest : Play
 		Assert.False(lattice.nextLevelUI.IsShowing);
 		Assert.Equal(LatticeStatus.Locked, data.status);
 		Assert.True(lattice.allColorStrips[data.rowActions[0].rowIndex].showUnusedHint);
+
+		// Column 1 laid on top and undone: each square it leaves is matched again by the stripe beneath.
+		Lay(lattice, data.rowActions[0].rowIndex, data.rowActions[0].colorIndex);
+		Tap(lattice.activeColorStrips[lattice.activeColorStrips.Count - 1].undoLineButton);
+		Wait(0.6f);
+		Assert.All(lattice.instantiatedColorSquares, s => Assert.True(s.IsMatched));
 	}
 
 	[Fact]

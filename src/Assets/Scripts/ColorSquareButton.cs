@@ -148,17 +148,17 @@ public class ColorSquareButton : Control
 			return;
 		if (fingerID != touchRecord.fingerID)
 			return;
+		base.OnTouchEnd (touchRecord);
+		if (lattice.IsUnlocked || latticeIndex == 0)
+		{
+			myColorSquare.solid.alpha -= 0.25f;
+		}
 		if (lattice.status == LatticeStatus.Locked && latticeIndex != 0)
 			return;
 		if (!IsTouching (touchRecord))
 			return;
 		if (LineController.globalActiveLine) // If user is trying to draw a new line, cancel this touch.
 			return;
-		base.OnTouchEnd (touchRecord);
-		if (lattice.status == LatticeStatus.Unlocked || latticeIndex == 0)
-		{
-			myColorSquare.solid.alpha -= 0.25f;
-		}
 		if (LatticeSelected != null && lattice != null)
 			LatticeSelected(lattice);
 	}

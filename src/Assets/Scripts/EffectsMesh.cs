@@ -80,6 +80,7 @@ public class EffectsMesh : MonoBehaviour
 	
 	public void Fade(float endAlpha, float duration) 
 	{
+		delay = 0f;
 		fadeEndAlpha = endAlpha;
 		StopCoroutine("FadeHelper");
 		StartCoroutine("FadeHelper", duration);

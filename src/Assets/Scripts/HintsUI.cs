@@ -174,7 +174,7 @@ public class HintsUI : ScreenInstance {
 			t += frequency;
 		}
 		
-		
+		Destroy(oldRemaining.gameObject);
 	}
 	
 	public override IEnumerator Back ()

@@ -181,7 +181,7 @@ public class ColorSquare : MonoBehaviour {
         } else {
             StartCoroutine(AnimateSquareStateCoroutine(0, popInState));
         }
-        isMatched = false;
+        isMatched = hasRibbon && DoesHueMatch(colorToMatch, Color);
     }
 
     /*--------------------

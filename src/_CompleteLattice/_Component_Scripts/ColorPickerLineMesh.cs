@@ -208,7 +208,7 @@ public class ColorPickerLineMesh : MonoBehaviour {
         float velocity = 1;
         
         float timer = 0;
-        float duration = (selectedLength - currentLength) / velocity;
+        float duration = Mathf.Abs(currentLength - unselectedLength) / velocity;
         while(timer < animateInDelay) {
             timer += Time.deltaTime;
             yield return null;

@@ -244,8 +244,8 @@ public class WaveInstance : ScreenInstance {
 			yield return new WaitForSeconds(frequency);
 		}
 		
-		title.alpha = 1;
-		wave.alpha = 1;
+		title.alpha = 0;
+		wave.alpha = 0;
 	}
 	
 	public void LatticeSelectedHandler(Lattice lattice)
