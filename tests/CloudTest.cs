@@ -68,7 +68,11 @@ public class CloudTest : Play
 		// In the cloud: Dawn's first wave completed (its second lattice only unlocked) and one lattice more, as a
 		// later version may have, a set only the cloud has, and Tide with fewer lattices.
 		PlayGameServices.setStateData("Dawn=212200000000000000000000003&Tide=1&Extra=3", 0);
-		Type("pause", "resume");
+		// Going to the background loads nothing; coming back does.
+		Type("pause");
+		Wait(1);
+		Assert.Equal(0, PlayerPrefs.GetInt("Tide.1.1"));
+		Type("resume");
 		Wait(2);
 		Assert.Equal(3, PlayerPrefs.GetInt("Dawn.1.2"));
 		Assert.Equal(2, PlayerPrefs.GetInt("Dawn.1.1"));

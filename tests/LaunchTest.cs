@@ -8,6 +8,9 @@ public class LaunchTest : Play
 	[Fact]
 	public void TheTitleComesUpAndTheFirstLaunchIsPaidOnce()
 	{
+		// The first launch in Korean, the next in the device's language now.
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("ko-KR");
 		Scenes.Game();
 		Type("wait 0.5");
 		TitleScreen title = Assert.IsType<TitleScreen>(Current);
@@ -22,6 +25,7 @@ public class LaunchTest : Play
 
 		HintsUI.HintsRemaining = 2;
 		AndroidJavaClass.calls.Clear();
+		System.Globalization.CultureInfo.CurrentCulture = culture;
 		Scenes.Game();
 		Wait(1);
 		Assert.IsType<TitleScreen>(Current);
@@ -76,10 +80,13 @@ public class LaunchTest : Play
 		TitleScreen title = Launch();
 		Assert.False(PlayGameServices.isSignedIn());
 		Tap(title.titleOptionsController.achievementButton);
+		title.titleOptionsController.AchievementButtonPressed();  // Pressed again before the sign-in answers.
 		Assert.DoesNotContain("achievements unlocked", Output);
 		Wait(0.1f);
 		Assert.True(PlayGameServices.isSignedIn());
-		Assert.Contains("PlayGameServices: achievements unlocked: none", Output);
+		// The achievements show once.
+		Assert.Single(System.Text.RegularExpressions.Regex.Matches(Output, "PlayGameServices: achievements unlocked: none"));
+		Assert.DoesNotContain("achievements unlocked: none" + System.Environment.NewLine + "(the message above repeated", Output);
 	}
 
 	[Fact]

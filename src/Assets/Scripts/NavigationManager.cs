@@ -117,9 +117,9 @@ public class NavigationManager : ScreenInstance {
 	void Start() {
 		firstLaunchDate = System.DateTime.UtcNow;
 		if(PlayerPrefs.HasKey("First Launch Date")) {
-			firstLaunchDate = System.DateTime.Parse(PlayerPrefs.GetString("First Launch Date"));
+			firstLaunchDate = System.DateTime.Parse(PlayerPrefs.GetString("First Launch Date"), System.Globalization.CultureInfo.InvariantCulture);
 		} else {
-			PlayerPrefs.SetString("First Launch Date", firstLaunchDate.ToString());
+			PlayerPrefs.SetString("First Launch Date", firstLaunchDate.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			PlayerPrefs.Save();
 			Hashtable analyticsTable = new Hashtable();
 			analyticsTable.Add("UTC Time", firstLaunchDate.ToString());

@@ -85,6 +85,8 @@ public class TitleOptionsController : MonoBehaviour
 		{
 			PlayGameServices.authenticate();
 			
+			GPGManager.authenticationSucceededEvent -= AuthenticatedSuccess;
+			GPGManager.authenticationFailedEvent -= AuthenticatedFailed;
 			GPGManager.authenticationSucceededEvent += AuthenticatedSuccess;
 			GPGManager.authenticationFailedEvent += AuthenticatedFailed;		
 		

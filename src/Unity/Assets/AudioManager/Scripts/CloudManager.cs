@@ -33,7 +33,7 @@ public class CloudManager : MonoBehaviour {
 	}
 
 	void OnApplicationPause (bool pause) {
-		if (PlayGameServices.isSignedIn()) {
+		if (!pause && PlayGameServices.isSignedIn()) {
 			isWaitingForCloudUpdateAtUnPause = true;
 			PlayGameServices.loadCloudDataForKey(0, false);
 		}
