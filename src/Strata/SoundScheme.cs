@@ -37,6 +37,9 @@ public class SoundScheme : ScriptableObject
 
 	public AudioCrumb GetGoodBloop(int i = -1)
 	{
+		if(i != -1)
+			return goodBloops[i];
+
 		lastGoodBloopIndex++;
 		if(lastGoodBloopIndex >= goodBloops.Length)
 			lastGoodBloopIndex = 0;

@@ -22,6 +22,7 @@ public class TransitionPoint : MonoBehaviour {
             
             collider.transform.parent.GetComponent<LineController>().NavLineInterrupt(true);
             
+            NavigationManager.ScreenType screenType = nextScreenType;
             if(nextScreenType == NavigationManager.ScreenType.Wave)
             {
                 NavigationManager.currentWaveIndex = waveIndex;
@@ -34,13 +35,13 @@ public class TransitionPoint : MonoBehaviour {
                 && NavigationManager.NextSet != null
                 && NavigationManager.NextSet.waves[0].lattices[0].purchaseKey != null
                 && PlatformSettings.ShouldShowUpsellSet) {
-                nextScreenType = NavigationManager.ScreenType.UpsellSet;
+                screenType = NavigationManager.ScreenType.UpsellSet;
             }
                     
             if(NavigationManager.Instance == null)
                 Debug.LogError("TransitionPoint: NavigationManager is NULL!");
 
-            NavigationManager.Instance.OpenScreen(nextScreenType, transitionMovement);
+            NavigationManager.Instance.OpenScreen(screenType, transitionMovement);
         }
     }
     

@@ -124,7 +124,7 @@ public class TouchRecorder : MonoBehaviour
                 Vector2 newPos = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
 
                 TouchEntry entry = new TouchEntry();
-                entry.deltaPosition = touch.position - newPos;
+                entry.deltaPosition = newPos - touch.position;
                 entry.deltaTime = (float)(DateTime.Now - touch.timestamp).TotalSeconds;
                 entry.fingerId = 0;
                 entry.phase = Input.GetMouseButton(0) ? TouchPhase.Moved : TouchPhase.Ended;
