@@ -83,8 +83,7 @@ public class NavigationTest : Play
 
 		// A touch that starts on a wave's square and ends off it leaves the square as it was.
 		OpenWave(set, 2);
-		Object square = System.Array.Find(Object.FindObjectsOfType(typeof(ColorSquareButton)), b => ((ColorSquareButton)b).myColorSquare.number.Text == "1");
-		ColorSquare first = ((ColorSquareButton)square).myColorSquare;
+		ColorSquare first = WaveSquare(0).myColorSquare;
 		float alpha = first.solid.alpha;
 		Vector3 at = Camera.main.WorldToScreenPoint(first.transform.position);
 		Type(string.Format("down {0:0} {1:0}", at.x, at.y), "up 1000 20");

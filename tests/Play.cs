@@ -82,11 +82,17 @@ public abstract class Play : IDisposable
 		return (WaveInstance)Current;
 	}
 
+	/// <summary>The wave's square of the lattice of that index.</summary>
+	protected static ColorSquareButton WaveSquare(int index)
+	{
+		ColorSquareButton[] buttons = Array.ConvertAll(UnityEngine.Object.FindObjectsOfType(typeof(ColorSquareButton)), o => (ColorSquareButton)o);
+		return Array.Find(buttons, b => b.myColorSquare.number.Text == (index + 1).ToString());
+	}
+
 	/// <summary>Taps the wave's square of that lattice; the lattice (or its tutorial) opens.</summary>
 	protected static LatticeInstance OpenLattice(int index)
 	{
-		ColorSquareButton[] buttons = Array.ConvertAll(UnityEngine.Object.FindObjectsOfType(typeof(ColorSquareButton)), o => (ColorSquareButton)o);
-		Tap(Array.Find(buttons, b => b.myColorSquare.number.Text == (index + 1).ToString()));
+		Tap(WaveSquare(index));
 		Wait(3);
 		return (LatticeInstance)Current;
 	}
